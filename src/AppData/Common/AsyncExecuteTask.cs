@@ -1,0 +1,7 @@
+namespace ZALRELIN.AppData.Common
+{
+	/// <summary>
+	/// AsyncExecuteCompletedEventHandler class.
+	/// </summary>    
+    public delegate void AsyncExecuteCompletedEventHandler(object sender, AsyncExecuteCompletedEventArgs e);
+}

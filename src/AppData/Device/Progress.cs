@@ -1,0 +1,110 @@
+using System;
+
+namespace ZALRELIN.AppData.Device
+{
+    /// <summary>
+    /// Simple progress holder. Completion forces the reported percent to 100.
+    /// </summary>
+    public class Progress : IProgress, ITaskProgresser
+    {
+        /// <summary>
+        /// Shared instance, created once by the static constructor.
+        /// </summary>
+        private static Progress empty;
+        private string errorText;
+        private SyncResult syncResult;
+        private int errorCode;
+        private bool userAbort;
+        private object syncRoot;
+        private int progressPercentage;
+        private bool isComplete;
+
+        public event EventHandler Complete;
+
+        static Progress()
+        {
+            empty = new Progress();
+        }
+
+        #region ITaskProgresser
+        public void OnProgress(int percent)
+        {
+            this.progressPercentage = percent;
+        }
+
+        public void FireComplete()
+        {
+            this.isComplete = true;
+            OnComplete(EventArgs.Empty);
+        }
+        #endregion
+
+        #region Event
+        protected virtual void OnComplete(EventArgs e)
+        {
+            if (this.Complete != null)
+            {
+                this.Complete(this, e);
+            }
+        }
+        #endregion
+
+        #region IProgress
+        public int ProgressPercentage
+        {
+            get
+            {
+                return isComplete ? 100 : progressPercentage;
+            }
+        }
+
+        public bool UserAbort
+        {
+            get { return userAbort; }
+        }
+
+        public object SyncRoot
+        {
+            get
+            {
+                // The lazy creation is not locked, so two threads can each receive a different
+                // lock object.
+                if (syncRoot == null)
+                {
+                    syncRoot = new object();
+                }
+                return syncRoot;
+            }
+        }
+
+        public string ErrorText
+        {
+            get
+            {
+                return errorText;
+            }
+            set
+            {
+                errorText = value;
+            }
+        }
+
+        public SyncResult SyncResult
+        {
+            get { return syncResult; }
+            set { syncResult = value; }
+        }
+
+        public int ErrorCode
+        {
+            get { return errorCode; }
+            set { errorCode = value; }
+        }
+
+        public static Progress Empty
+        {
+            get { return empty; }
+        }
+        #endregion
+    }
+}
