@@ -16,7 +16,7 @@ namespace ZALRELIN.AppData.Device
 		protected object owner;
 		protected SyncCompletedHandler complete;
 		// 执行结果
-		protected SyncResult syncResult = SyncResult.InProgress;
+		protected SyncResult syncResult = SyncResult.Unknown;
 		// 错误信息
 		protected string errorText = string.Empty;
 		private int errorCode = 0;
@@ -402,7 +402,7 @@ namespace ZALRELIN.AppData.Device
 		protected object owner;
 		protected SyncCompletedHandler complete;
 		// 执行结果
-		protected SyncResult syncResult = SyncResult.InProgress;
+		protected SyncResult syncResult = SyncResult.Unknown;
 		// 错误信息
 		protected string errorText = string.Empty;
 		private int errorCode = 0;
@@ -600,14 +600,15 @@ namespace ZALRELIN.AppData.Device
 		}
 
 		/// <summary>
-		/// Each call counts down one sub-task. isCompleted and the callbacks happen on every call,
-		/// but waiters are released only when the count reaches 0 or below. For example, with
-		/// TotalTasks = 3 the third call sets the handle. No progress of 100 is reported here.
+		/// Each call counts down one sub-task. The callbacks happen on every call, but the task is
+		/// completed and waiters are released only when the count reaches 0 or below. For example,
+		/// with TotalTasks = 3 the third call sets the handle. No progress of 100 is reported here.
 		/// </summary>
 		public void FireComplete()
 		{
 			totalTasks--;
-			isCompleted = true;
+			if (totalTasks <= 0)
+				isCompleted = true;
 			OnComplete(EventArgs.Empty);
 			// Unlike AsyncExecuteTask, the completion arguments carry a null state here.
 			SyncCompleted(new SyncCompletedEventArgs(

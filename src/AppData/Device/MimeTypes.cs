@@ -49,7 +49,7 @@ namespace ZALRELIN.AppData.Device
             { "public.mpeg-4", MimeTypes.MP4Video },
             { "public.mpeg", "video/mpeg" },
             { "com.apple.m4a-audio", "audio/m4a" },
-            { "com.apple.protected-\u200Bmpeg-4-audio " , "audio/m4b" },
+            { "com.apple.protected-mpeg-4-audio", "audio/m4b" },
             { "public.mp3", "audio/mp3" },
             { "public.plain-text", MimeTypes.PlainText },
             { "public.text", MimeTypes.PlainText },
@@ -66,9 +66,8 @@ namespace ZALRELIN.AppData.Device
 
         /// <summary>
         /// Media type to type identifier. Keys must be lower case, since UTIByMimeType lowers its
-        /// input first. Several media types can share one identifier, and PlainText maps to
-        /// "public.url" rather than "public.plain-text", so a round trip through FromUTIType does
-        /// not always return the starting value.
+        /// input first. Several media types can share one identifier, so a round trip through
+        /// FromUTIType does not always return the starting value.
         /// </summary>
         private static Dictionary<string, string> mimeTypeUTI = new Dictionary<string, string>
         {
@@ -86,7 +85,7 @@ namespace ZALRELIN.AppData.Device
             { "video/quicktime", "com.apple.quicktime-movie" },
             { vCardText, "public.vcard" },
             { "text/x-vlocation", "public.vcard" },
-            { PlainText, "public.url" },
+            { PlainText, "public.plain-text" },
             { "application/vnd.openxmlformats-officedocument.presentationml.presentation", "org.openxmlformats.presentationml.presentation" },
             { "application/x-diskcopy", "dyn.age80k5ph" },
             { "application/com.apple.notes.sketch", "com.apple.notes.sketch" },

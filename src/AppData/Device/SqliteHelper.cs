@@ -211,9 +211,8 @@ namespace ZALRELIN.AppData.Device
         }
 
         /// <summary>
-        /// Takes only the first column. The cast is an unboxing cast, so T must match the stored
-        /// type exactly; for example, SQLite integers come back as long, so casting to int throws.
-        /// A DBNull value also fails the cast.
+        /// Takes only the first column. Each value is converted to T, so SQLite integers, which
+        /// come back as long, can be read as int.
         /// </summary>
         public List<T> ExecuteList<T>(string cmdText, params SQLiteParameter[] p)
         {
@@ -225,7 +224,7 @@ namespace ZALRELIN.AppData.Device
                 {
                     foreach (DataRow dataRow in dataTable.Rows)
                     {
-                        list.Add((T)dataRow[0]);
+                        list.Add((T)Convert.ChangeType(dataRow[0], typeof(T)));
                     }
                 }
             }

@@ -14,15 +14,9 @@ using ZALRELIN.AppData.Device.Base;
 using GALTENEX.Optimization.IOS.COM;
 using GALTENEX.Optimization.IOS.Interop;
 using GALTENEX.Optimization;
-using GALTENEX.Optimization.IO;
-using GALTENEX.Optimization.Windows;
 using System.Reflection;
 using Winform = System.Windows.Forms;
 using System.ComponentModel.Design;
-using GALTENEX.Optimization.ThirtyParty.Serializable;
-using ZALRELIN.AppData.Device.Both.SQLite;
-using GALTENEX.Optimization.Serializable;
-using GALTENEX.Optimization.Security.Hash;
 
 namespace ZALRELIN.AppData.Device
 {
@@ -1091,6 +1085,12 @@ namespace GALTENEX.Optimization.IOS.COM
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void AmRestoreDeviceNotificationCallback(ref AmRecoveryDevice device);
+    /// <summary>
+    /// A device in recovery mode, as the restore notification hands it over.
+    /// </summary>
+    public struct AmRecoveryDevice
+    {
+    }
     /// <summary>
     /// The numbers are the CoreFoundation property-list format constants: 1, 100 and 200.
     /// </summary>

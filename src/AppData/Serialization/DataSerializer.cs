@@ -216,9 +216,9 @@ namespace ZALRELIN.AppData.Serialization
                     Serialize(objType, fieldInfos, propInfos, currentData, row);
                     break;
                 case DataItemState.Deleted:
-                    Serialize(objType, fieldInfos, propInfos, currentData, row);
-                    // Deleting an Added row removes it from the table, so a Deleted result ends up
-                    // with no rows.
+                    Serialize(objType, fieldInfos, propInfos, originalData, row);
+                    // The row is accepted first, so Delete marks it Deleted instead of removing it.
+                    row.AcceptChanges();
                     row.Delete();
                     break;
                 case DataItemState.Modified:
@@ -266,7 +266,8 @@ namespace ZALRELIN.AppData.Serialization
                     Serialize(objType, fieldInfos, propInfos, currentData, row);
                     break;
                 case DataItemState.Deleted:
-                    Serialize(objType, fieldInfos, propInfos, currentData, row);
+                    Serialize(objType, fieldInfos, propInfos, originalData, row);
+                    row.AcceptChanges();
                     row.Delete();
                     break;
                 case DataItemState.Modified:

@@ -6,8 +6,6 @@ using System.Text;
 using System.IO;
 using ZALRELIN.AppData.Common;
 using ZALRELIN.AppData.Device.Base;
-using ZALRELIN.AppData.Forensic.SqliteHelper;
-using ZALRELIN.AppData.Device.WeChat;
 using System.Data.SQLite;
 namespace ZALRELIN.AppData.Device.Base
 {

@@ -5,8 +5,6 @@ using System.IO;
 using ZALRELIN.AppData.Common;
 
 using ZALRELIN.AppData.Device.Base;
-using ZALRELIN.AppData.Device.WeChat;
-using ZALRELIN.AppData.Forensic.SqliteHelper;
 using System.Data.SQLite;
 
 namespace ZALRELIN.AppData.Device.Base

@@ -102,12 +102,12 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 try
                 {
-                    // Media and MIME type are taken from the device path's extension, which
-                    // overrides the extension passed in. A lookup failure is ignored and leaves
-                    // the earlier values in place.
-                    extension = UnixPath.GetExtensionWithoutDot(this.devfilepath);
-                    this.mediaType = MediaTypeHelper.MediaTypeByExtension(extension);
-                    this.mimeType = MimeTypes.MimeTypeByExtension(extension);
+                    // Extension, media and MIME type are taken from the device path's extension,
+                    // which overrides the extension passed in. A lookup failure is ignored and
+                    // leaves the earlier values in place.
+                    this.extension = UnixPath.GetExtensionWithoutDot(this.devfilepath);
+                    this.mediaType = MediaTypeHelper.MediaTypeByExtension(this.extension);
+                    this.mimeType = MimeTypes.MimeTypeByExtension(this.extension);
                 }
                 catch
                 {

@@ -1,7 +1,6 @@
 using System;
 using ZALRELIN.AppData.Common;
 
-using ZALRELIN.AppData.Forensic.CaseManager;
 namespace ZALRELIN.AppData.Device.Base
 {
     /// <summary>

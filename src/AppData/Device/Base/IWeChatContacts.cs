@@ -75,21 +75,4 @@ namespace ZALRELIN.AppData.Device.Base
         /// </summary>
         byte[] DBContactBrand { get; set; }
     }
-
-    /// <summary>
-    /// A contact source. GetContactInfo may return null, and GetWeChatContactsCount may use
-    /// narrower filters than GetItems.
-    /// </summary>
-    public interface IWeChatContacts : IDataStore
-    {
-        IList<BaseWeChatContactRecord> GetItems();
-
-        int GetWeChatContactsCount();
-
-        /// <summary>
-        /// filepath is optional, and an empty string means none is given.
-        /// </summary>
-        BaseWeChatContactItem<BaseWeChatContactRecord> GetContactInfo(string chatid,string filepath="");
-        int UpdateItem(BaseWeChatContactItem<BaseWeChatContactRecord> item);
-    }
 }

@@ -592,7 +592,7 @@ namespace ZALRELIN.AppData.Device.Base
                 }
                 if (bydata != null && bydata.Length > 0)
                 {
-                    int find = IOSUtils.FindIndex(bydata, searchbytes);
+                    int find = AppData.Common.BackupHelper.FindIndex(bydata, searchbytes, 0);
                     if (find >= 0)
                     {
                         int offset  = find + searchbytes.Length;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Data.SQLite;
 using System.Collections;
 using ZALRELIN.AppData.IOS;
-using ZALRELIN.AppData.IOS.Module;
 
 namespace ZALRELIN.AppData.Device.Base
 {

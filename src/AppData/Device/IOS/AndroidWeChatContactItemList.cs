@@ -121,7 +121,7 @@ namespace ZALRELIN.AppData.Device.IOS
             {
                 foreach (var item in this)
                 {
-                    (item as WeChatContactItem).Dispose();
+                    (item as AndroidWeChatContactItem).Dispose();
                 }
             }
             catch (Exception ex)

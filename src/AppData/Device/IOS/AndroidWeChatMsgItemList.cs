@@ -51,9 +51,9 @@ namespace ZALRELIN.AppData.Device.IOS
         /// <summary>
         /// Linear search returning the first message with the given server id, or null.
         /// </summary>
-        public WeChatMsgItem Find(long servierid)
+        public AndroidWeChatMsgItem Find(long servierid)
         {
-            foreach (WeChatMsgItem item in this)
+            foreach (AndroidWeChatMsgItem item in this)
             {
                 if (item.ServerId == servierid)
                 {
@@ -139,7 +139,7 @@ namespace ZALRELIN.AppData.Device.IOS
             {
                 foreach (var item in this)
                 {
-                    (item as WeChatMsgItem).Dispose();
+                    (item as AndroidWeChatMsgItem).Dispose();
                 }
             }
             catch (Exception ex)

@@ -70,7 +70,7 @@ namespace ZALRELIN.AppData.Device.IOS
         {
             switch (e.Action)
             {
-                case DataItemAction.Update:
+                case DataItemAction.Change:
                 case DataItemAction.Delete:
                 case DataItemAction.Add:
                     // Only an unchanged thread becomes modified, so an existing state such as

@@ -188,7 +188,7 @@ namespace ZALRELIN.AppData.Device.IOS
             {
                 foreach(var item in this)
                 {
-                    (item as WeChatThread).Dispose();
+                    (item as AndroidWeChatThread).Dispose();
                 }
             }
             catch (Exception ex)

@@ -219,11 +219,11 @@ namespace ZALRELIN.AppData.Device.IOS
 	}
 
 	//微信会话链表类
-	internal class WeChatThreadList : DataItemList<WeChatThread, IWeChatThread>, IWeChatThreadList
+	internal class WeChatThreadList : DataItemList<WeChatThread, IWeChatThread>, IWeChatThreadList, IMobileStatistics
 	{
 		private WeChatManager owner;
 
-		private SyncState syncState = SyncState.NotLoaded;
+		private SyncState syncState = SyncState.None;
 
 		private int autoid = 0;
 
@@ -249,7 +249,7 @@ namespace ZALRELIN.AppData.Device.IOS
 			// Otherwise null is returned and nothing runs.
 			if (forceReload || this.SyncState != SyncState.Loaded)
 			{
-				IAsyncTask task = new ZALRELIN.AppData.IOS.WeChat.LoadWeChatThreadListTask(this, forceReload, completed, userState, bLoadDeleted);
+				AsyncTask task = new ZALRELIN.AppData.IOS.WeChat.LoadWeChatThreadListTask(this, forceReload, completed, userState, bLoadDeleted);
 				task.Start();
 				return task;
 			}
@@ -472,7 +472,7 @@ namespace ZALRELIN.AppData.Device.IOS
 			switch (e.Action)
 			{
 				case DataItemAction.Add:
-				case DataItemAction.Modify:
+				case DataItemAction.Change:
 				case DataItemAction.Delete:
 					// Only an Unchanged thread is marked Modified when one of its messages is
 					// added, changed or deleted. A thread already in another state keeps that
@@ -577,7 +577,7 @@ namespace ZALRELIN.AppData.Device.IOS
 		}
 
 
-		private SyncState syncState = SyncState.NotLoaded;
+		private SyncState syncState = SyncState.None;
 		public SyncState SyncState
 		{
 			get { return syncState; }
@@ -902,7 +902,7 @@ namespace ZALRELIN.AppData.Device.IOS
 		}
 
 
-		private SyncState syncState = SyncState.NotLoaded;
+		private SyncState syncState = SyncState.None;
 		public SyncState SyncState
 		{
 			get { return syncState; }
@@ -914,7 +914,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
 		public IAsyncTask Load(SyncCompletedHandler callback, object userState)
 		{
-			IAsyncTask task = new ZALRELIN.AppData.IOS.WeChat.LoadWeChatContactListTask(this, false, callback, userState);
+			AsyncTask task = new ZALRELIN.AppData.IOS.WeChat.LoadWeChatContactListTask(this, false, callback, userState);
 			task.Start();
 			return task;
 		}

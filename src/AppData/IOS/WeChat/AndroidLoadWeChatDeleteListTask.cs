@@ -63,7 +63,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                         int totalCount = weChatMessage.GetWeChatMsgTotalCount();
                         // Load State
                         Device.StatItem statItem = this.owner.StatItem;
-                        statItem.Count = totalCount;
+                        statItem.Count += totalCount;
                         statItem.IsDirtied = false;
                         IList<BaseWeChatChatRecord> chatlist = weChatMessage.GetItems();
                         // Load items
@@ -109,7 +109,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                             {
                                 chatmsg.sendername = contactitem.Alias;
                             }
-                            if (newThread.ThreadType == WeChatThreadType.Single)
+                            if (newThread.ThreadType == WeChatThreadType.Normal)
                             {
                                 newThread.ChatName = chatmsg.sendername;
                             }
@@ -135,34 +135,19 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     {
                         if (IsCancelled)
                             break;
-                        // -1 means no later message was found, so the message goes near the end.
-                        int insertposition = -1;
+                        // Count means no later message was found, so the message goes to the end.
+                        int insertposition = thread.WeChatMsgItems.Count;
                         //根据时间大小确定数据插入位置
                         for (int i = 0; i < thread.WeChatMsgItems.Count; i++)
                         {
                             if (chatmsg.modifytime < thread.WeChatMsgItems[i].MsgTime)
                             {
-                                // Inserts one slot before the first newer message. Example: times
-                                // 10,20,30 and a new time of 25 give i=2, so the message goes to
-                                // position 1, ahead of 20.
-                                insertposition = i - 1;
-                                if (insertposition >= 0)
-                                    break;
-                                else
-                                {
-                                    // A message older than the first existing one goes to position
-                                    // 0.
-                                    insertposition = 0;
-                                    break;
-                                }
+                                // Inserts before the first newer message. Example: times 10,20,30
+                                // and a new time of 25 give i=2, so the message goes to position
+                                // 2, ahead of 30.
+                                insertposition = i;
+                                break;
                             }
-                        }
-                        if (insertposition == -1)
-                        {
-                            if (thread.WeChatMsgItems.Count > 0)
-                                insertposition = thread.WeChatMsgItems.Count - 1;
-                            else
-                                insertposition = 0;
                         }
                         AndroidWeChatMsgItem msgitem = new AndroidWeChatMsgItem(thread, chatmsg);
                         // Inserted recovered messages carry no sender.

@@ -60,7 +60,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             {
                 if (iwechat.Exists)
                 {
-                    List<DeviceBase.BaseWeChatAttachmentRecord> attachmentRecords = iwechat.GetAttachments();
+                    IList<DeviceBase.BaseWeChatAttachmentRecord> attachmentRecords = iwechat.GetAttachments();
                     foreach (DeviceBase.BaseWeChatAttachmentRecord attachmentRecord in attachmentRecords)
                     {
                         WeChatAttachment attachment = new WeChatAttachment(owner.SmsItem, attachmentRecord);

@@ -5,9 +5,7 @@ using ZALRELIN.AppData.Device;
 using ZALRELIN.AppData.Device.IOS;
 using System.Data.SQLite;
 using ZALRELIN.AppData.Common;
-using ZALRELIN.Data.WeChat.Contacts;
 using ZALRELIN.AppData.Serialization;
-using ZALRELIN.AppData.Device.Atl;
 using ZALRELIN.AppData.Device.Base;
 
 namespace ZALRELIN.AppData.IOS.WeChat

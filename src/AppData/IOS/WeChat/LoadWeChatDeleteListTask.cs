@@ -68,8 +68,8 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     {
                         int total = iWechatDeletedDB.GetWeChatMsgTotalCount();
                         StatItem deltedStatItem = this.owner.StatItem;
-                        // The stat count is replaced by the total from the deleted database.
-                        deltedStatItem.Count = total;
+                        // The total from the deleted database is added to the stat count.
+                        deltedStatItem.Count += total;
                         deltedStatItem.IsDirtied = false;
 
                         IList<BaseWeChatChatRecord> records = iWechatDeletedDB.GetItems();
@@ -120,7 +120,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                         {
                             // In a one-to-one chat, a message with no sender is attributed to the
                             // chat partner.
-                            if (newThread.ThreadType == WeChatThreadType.OneToOne)
+                            if (newThread.ThreadType == WeChatThreadType.Normal)
                             {
                                 msgItem.Sender = newThread.ChatId;
                             }
@@ -152,34 +152,15 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     {
                         if (IsCancelled) { break; }
 
-                        // The position is one before the first existing message newer than the
-                        // record, but not below 0. If no message is newer, it is Count-1, or 0 for
-                        // an empty list.
-                        int index = -1;
-                        // add fix to avoid of item need to insert to last,add only check time range
+                        // The position is that of the first existing message newer than the
+                        // record. If no message is newer, it is Count, the end of the list.
+                        int index = thread.WeChatMsgItems.Count;
                         for (int i = 0; i < thread.WeChatMsgItems.Count; i++)
                         {
                             if (record.modifytime < thread.WeChatMsgItems[i].MsgTime)
                             {
-                                index = i - 1;
-                                if (index >= 0) { break; }
-                                else
-                                {
-                                    index = 0;
-                                    break;
-                                }
-                            }
-                        }
-
-                        if (index == -1)
-                        {
-                            if (thread.WeChatMsgItems.Count > 0)
-                            {
-                                index = thread.WeChatMsgItems.Count - 1;
-                            }
-                            else
-                            {
-                                index = 0;
+                                index = i;
+                                break;
                             }
                         }
 

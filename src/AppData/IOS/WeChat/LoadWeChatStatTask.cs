@@ -1,5 +1,4 @@
 using ZALRELIN.AppData.Common;
-using ZALRELIN.AppData.Device.Atl;
 using ZALRELIN.AppData.Device.Base;
 using ZALRELIN.AppData.Device.IOS;
 using ZALRELIN.Data.WeChat;

@@ -93,6 +93,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                             if (IsCancelled) { break; }
 
                             WeChatMsgItem msgItem = new WeChatMsgItem(thread, msgRecord);
+                            ReadMessageData(msgItem);
 
                             // A message with no sender is taken as the account's own and gets the
                             // account head image, unless it already has one.
