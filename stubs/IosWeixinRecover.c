@@ -11,12 +11,14 @@
 static int content_columns(sqlite3 *db, const char *table, char *uid, char *time, char *msg)
 {
 	sqlite3_stmt *st = NULL;
+	char *sql = sqlite3_mprintf("PRAGMA src.table_info(\"%w\")", table);
 	uid[0] = time[0] = msg[0] = '\0';
-	if (sqlite3_prepare_v2(db, "SELECT name FROM pragma_table_info(?1, 'src')", -1, &st, NULL) != SQLITE_OK)
+	int rc = sqlite3_prepare_v2(db, sql, -1, &st, NULL);
+	sqlite3_free(sql);
+	if (rc != SQLITE_OK)
 		return 0;
-	sqlite3_bind_text(st, 1, table, -1, SQLITE_TRANSIENT);
 	while (sqlite3_step(st) == SQLITE_ROW) {
-		const char *name = (const char *)sqlite3_column_text(st, 0);
+		const char *name = (const char *)sqlite3_column_text(st, 1);
 		if (!time[0] && strcasestr(name, "createtime"))
 			snprintf(time, 256, "%s", name);
 		else if (!msg[0] && strcasestr(name, "message"))
