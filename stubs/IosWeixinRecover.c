@@ -2,10 +2,8 @@
    rows of infolder/fts_message.db are copied into outfolder/RecoverIosWeixin.db in the shape the
    engine writes, each with isDelete 0. */
 #define _GNU_SOURCE
-#include <stdio.h>
-#include <unistd.h>
-#include <sqlite3.h>
-#include "bstr.h"
+#include <string.h>
+#include "shared.h"
 
 /* Picks the table's columns that hold the user-name id, the time and the message. */
 static int content_columns(sqlite3 *db, const char *table, char *uid, char *time, char *msg)
@@ -35,15 +33,7 @@ static int recover(const char *in, const char *out)
 	sqlite3 *db = NULL;
 	sqlite3_stmt *st = NULL;
 	char uid[256], time[256], msg[256];
-	unlink(out);
-	int rc = sqlite3_open(out, &db);
-	if (rc == SQLITE_OK)
-		rc = sqlite3_prepare_v2(db, "ATTACH ?1 AS src", -1, &st, NULL);
-	if (rc == SQLITE_OK) {
-		sqlite3_bind_text(st, 1, in, -1, SQLITE_TRANSIENT);
-		rc = sqlite3_step(st) == SQLITE_DONE ? SQLITE_OK : SQLITE_ERROR;
-		sqlite3_finalize(st);
-	}
+	int rc = open_with_source(out, in, &db);
 	if (rc == SQLITE_OK)
 		rc = sqlite3_exec(db, "CREATE TABLE fts_message_table(usernameid INTEGER, createtime INTEGER, message TEXT, isDelete INTEGER);"
 			"CREATE TABLE fts_username_id(usernameid INTEGER, UsrName TEXT, isDelete INTEGER);"

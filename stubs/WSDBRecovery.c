@@ -1,10 +1,7 @@
 /* Stand-in for the maker's recovery engine WSDBRecovery.dll. It carves nothing: the scanned
    database is copied to the output folder, every table with its rows and one more column,
    isdeleted, 0 on every row. */
-#include <stdio.h>
-#include <unistd.h>
-#include <sqlite3.h>
-#include "bstr.h"
+#include "shared.h"
 
 static char logdir[4096];
 
@@ -40,18 +37,7 @@ static int copy_tables(const char *in, const char *out)
 {
 	sqlite3 *db = NULL;
 	sqlite3_stmt *st = NULL;
-	char wal[4210];
-	unlink(out);
-	snprintf(wal, sizeof wal, "%s-wal", out);
-	unlink(wal);
-	int rc = sqlite3_open(out, &db);
-	if (rc == SQLITE_OK)
-		rc = sqlite3_prepare_v2(db, "ATTACH ?1 AS src", -1, &st, NULL);
-	if (rc == SQLITE_OK) {
-		sqlite3_bind_text(st, 1, in, -1, SQLITE_TRANSIENT);
-		rc = sqlite3_step(st) == SQLITE_DONE ? SQLITE_OK : SQLITE_ERROR;
-		sqlite3_finalize(st);
-	}
+	int rc = open_with_source(out, in, &db);
 	if (rc == SQLITE_OK)
 		rc = sqlite3_prepare_v2(db, "SELECT name FROM src.sqlite_master WHERE type = 'table' "
 			"AND name NOT LIKE 'sqlite%' AND sql NOT LIKE 'CREATE VIRTUAL%'", -1, &st, NULL);

@@ -1,10 +1,14 @@
-/* Shared by the stand-ins in stubs/: turns a BSTR (UTF-16, its byte length in the 4 bytes before
-   the pointer) into a UTF-8 string, and Windows separators in a path into '/'. */
-#ifndef STUBS_BSTR_H
-#define STUBS_BSTR_H
+/* Shared by the recovery-engine stand-ins in stubs/: turns a BSTR (UTF-16, its byte length in the
+   4 bytes before the pointer) into a UTF-8 string, Windows separators in a path into '/', and
+   opens a new output database with the input attached as "src". */
+#ifndef STUBS_SHARED_H
+#define STUBS_SHARED_H
 
 #include <stdint.h>
+#include <stdio.h>
 #include <string.h>
+#include <unistd.h>
+#include <sqlite3.h>
 
 static void path_separators(char *path)
 {
@@ -44,6 +48,25 @@ static void bstr_to_utf8(const uint16_t *bstr, char *out, size_t size)
 	}
 	out[n] = '\0';
 	path_separators(out);
+}
+
+/* Replaces out with a new database and attaches in to it as "src". */
+static int open_with_source(const char *out, const char *in, sqlite3 **db)
+{
+	char wal[4210];
+	sqlite3_stmt *st = NULL;
+	unlink(out);
+	snprintf(wal, sizeof wal, "%s-wal", out);
+	unlink(wal);
+	int rc = sqlite3_open(out, db);
+	if (rc == SQLITE_OK)
+		rc = sqlite3_prepare_v2(*db, "ATTACH ?1 AS src", -1, &st, NULL);
+	if (rc == SQLITE_OK) {
+		sqlite3_bind_text(st, 1, in, -1, SQLITE_TRANSIENT);
+		rc = sqlite3_step(st) == SQLITE_DONE ? SQLITE_OK : SQLITE_ERROR;
+		sqlite3_finalize(st);
+	}
+	return rc;
 }
 
 #endif
