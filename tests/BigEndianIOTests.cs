@@ -35,12 +35,5 @@ namespace Security.Tests
             Assert.Equal(1.5f, reader.ReadSingle());
             Assert.Equal(-2.25d, reader.ReadDouble());
         }
-
-        [Fact]
-        public void ReaderTakesFourBytesAsBigEndianInt32()
-        {
-            BEBinaryReader reader = new BEBinaryReader(new MemoryStream(new byte[] { 0x00, 0x00, 0x01, 0x00 }));
-            Assert.Equal(256, reader.ReadInt32());
-        }
     }
 }

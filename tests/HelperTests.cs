@@ -84,6 +84,7 @@ namespace Security.Tests
             Assert.Equal("public.plain-text", MimeTypes.UTIByMimeType(MimeTypes.PlainText));
             Assert.Equal(MimeTypes.PlainText, MimeTypes.FromUTIType(MimeTypes.UTIByMimeType(MimeTypes.PlainText)));
             Assert.Equal("audio/m4b", MimeTypes.FromUTIType("com.apple.protected-mpeg-4-audio"));
+            Assert.Equal("ico", MimeTypes.ExtensionByMimeType(MimeTypes.FromUTIType("com.microsoft.ico")));
         }
 
         [Fact]

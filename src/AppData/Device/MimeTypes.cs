@@ -40,7 +40,7 @@ namespace ZALRELIN.AppData.Device
             { "public.tiff", "image/tiff" },
             { "public.jpeg-2000", "image/jp2" },
             { "com.compuserve.gif", MimeTypes.GIFImage },
-            { "com.microsoft.ico", "image/x-ico" },
+            { "com.microsoft.ico", "image/x-icon" },
             { "com.microsoft.bmp", "image/bmp" },
             { "com.apple.pict", "image/pict" },
             { "com.apple.icns", "image/icns" },
