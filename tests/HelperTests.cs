@@ -116,51 +116,91 @@ namespace Security.Tests
             Assert.Equal(SyncResult.Success, done.Result);
             Assert.Equal(new[] { 0, 40, 100 }, progress);
 
+            ManualResetEvent started = new ManualResetEvent(false);
             ManualResetEvent gate = new ManualResetEvent(false);
             ManualResetEvent finished = new ManualResetEvent(false);
             SyncCompletedEventArgs cancelled = null;
-            AsyncTask slow = new AsyncTask((t, s) => { gate.WaitOne(); return true; }, null, (s, e) => { cancelled = e; finished.Set(); }, null);
+            AsyncTask slow = new AsyncTask((t, s) => { started.Set(); gate.WaitOne(); return true; }, null, (s, e) => { cancelled = e; finished.Set(); }, null);
             slow.Start();
+            Assert.True(started.WaitOne(5000));
             slow.Cancel();
             Assert.False(slow.WaitDone());
             gate.Set();
             Assert.True(finished.WaitOne(5000));
             Assert.True(cancelled.Cancelled);
             Assert.False(slow.IsSuccessCompleted);
+            Assert.Equal(SyncResult.Cancelled, slow.SyncResult);
+        }
+
+        private class Failing : AsyncExecuteTask
+        {
+            public Failing() : base(null) { }
+
+            protected override void OnExecute()
+            {
+                throw new InvalidOperationException("broken");
+            }
+        }
+
+        [Fact]
+        public void ExecuteTaskThatThrowsCompletesAsFailed()
+        {
+            Failing task = new Failing();
+            task.Execute();
+
+            Assert.True(task.IsCompleted);
+            Assert.False(task.WaitDone(5000));
+            Assert.Equal(SyncResult.Failed, task.SyncResult);
+            Assert.Equal("broken", task.ErrorText);
         }
 
         private class Record : ICommand
         {
             private readonly List<string> log;
             private readonly string name;
+            private readonly Synchronizer owner;
 
-            public Record(List<string> log, string name)
+            public Record(List<string> log, string name, Synchronizer owner)
             {
                 this.log = log;
                 this.name = name;
+                this.owner = owner;
             }
 
             public void Execute()
             {
-                log.Add(name + "@" + Thread.CurrentThread.Name);
+                if (name == null)
+                {
+                    throw new InvalidOperationException("failing command");
+                }
+                log.Add(name + (owner.InvokeRequired ? " invoke" : "") + "@" + Thread.CurrentThread.Name);
             }
         }
 
         [Fact]
         public void SynchronizerRunsQueuedCommandsInOrderOnItsWorker()
         {
-            List<string> log = new List<string>();
-            ManualResetEvent empty = new ManualResetEvent(false);
-            using (Synchronizer synchronizer = new Synchronizer(ApartmentState.MTA, false, null))
+            foreach (bool pool in new[] { false, true })
             {
-                synchronizer.QueueEmpty += (s, e) => { if (log.Count == 3) empty.Set(); };
-                synchronizer.BeginInvoke(new Record(log, "a"));
-                synchronizer.BeginInvoke(new Record(log, "b"));
-                synchronizer.BeginInvoke(new Record(log, "c"));
-                synchronizer.Start();
-                Assert.True(empty.WaitOne(5000));
+                List<string> log = new List<string>();
+                ManualResetEvent empty = new ManualResetEvent(false);
+                using (Synchronizer synchronizer = new Synchronizer(ApartmentState.MTA, pool, null))
+                {
+                    Assert.True(synchronizer.InvokeRequired);
+                    synchronizer.QueueEmpty += (s, e) => { if (log.Count == 3) empty.Set(); };
+                    synchronizer.BeginInvoke(new Record(log, "a", synchronizer));
+                    synchronizer.BeginInvoke(new Record(log, null, synchronizer));
+                    synchronizer.BeginInvoke(new Record(log, "b", synchronizer));
+                    synchronizer.BeginInvoke(new Record(log, "c", synchronizer));
+                    synchronizer.Start();
+                    Assert.True(empty.WaitOne(5000));
+                }
+                Assert.Equal(new[] { "a", "b", "c" }, log.Select(l => l.Split('@')[0]));
+                if (!pool)
+                {
+                    Assert.Equal("c@Synchronizer Worker Thread", log[2]);
+                }
             }
-            Assert.Equal(new[] { "a", "b", "c" }.Select(n => n + "@Synchronizer Worker Thread"), log);
         }
 
         [Fact]

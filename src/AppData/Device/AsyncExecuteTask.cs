@@ -88,17 +88,18 @@ namespace ZALRELIN.AppData.Device
 
 		public void Execute()
 		{
+			bool abort;
 			lock (syncRoot)
 			{
 				executed = true;
+				abort = UserAbort;
 			}
 			// A task cancelled while still queued has already been completed by Cancel, so it is
 			// skipped here without running again.
-			if (!UserAbort)
+			if (!abort)
 			{
-				// Exceptions from OnExecute are only traced. They do not set an error result and
-				// do not complete the task, so a subclass that throws leaves waiters blocked
-				// unless it calls FireComplete itself.
+				// An exception from OnExecute is traced and, unless the task already completed,
+				// completes it as failed so that waiters are released.
 				try
 				{
 					OnExecuting(EventArgs.Empty);
@@ -109,6 +110,12 @@ namespace ZALRELIN.AppData.Device
 				{
 					System.Diagnostics.Trace.WriteLine("AsyncExecuteTask execute exception: " + e.Message);
 					System.Diagnostics.Trace.Write(e.StackTrace);
+					if (!IsCompleted)
+					{
+						syncResult = SyncResult.Failed;
+						errorText = e.Message;
+						FireComplete();
+					}
 				}
 			}
 		}
@@ -475,11 +482,13 @@ namespace ZALRELIN.AppData.Device
 		/// </summary>
 		public void Execute()
 		{
+			bool abort;
 			lock (syncRoot)
 			{
 				executed = true;
+				abort = UserAbort;
 			}
-			if (!UserAbort)
+			if (!abort)
 			{
 				OnExecuting(EventArgs.Empty);
 				OnExecute();

@@ -88,9 +88,10 @@ namespace ZALRELIN.AppData.Device
         public override void Cancel()
         {
             // Child tasks are cancelled first so a parent blocked waiting on them can return.
-            if (this.childTasks != null)
+            IAsyncTask[] children = this.childTasks;
+            if (children != null)
             {
-                foreach (var item in childTasks)
+                foreach (var item in children)
                 {
                     item.Cancel();
                 }

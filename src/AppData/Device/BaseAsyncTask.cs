@@ -223,13 +223,14 @@ namespace ZALRELIN.AppData.Device
 
         protected void DoComplete(bool isSucceed)
         {
-            this.isSuccess = isSucceed;
+            // A worker that finishes after Cancel still completes as cancelled, not as a success.
+            this.isSuccess = isSucceed && !isCancelled;
             Complete();
         }
 
         protected void DoComplete(bool isSucceed, Exception exception)
         {
-            this.isSuccess = isSucceed;
+            this.isSuccess = isSucceed && !isCancelled;
             if (exception != null)
             {
                 this.ErrorText = exception.Message;
@@ -360,7 +361,10 @@ namespace ZALRELIN.AppData.Device
             }
             remove
             {
-                completed -= value;
+                lock (invokeSyncObject)
+                {
+                    completed -= value;
+                }
             }
         }
 

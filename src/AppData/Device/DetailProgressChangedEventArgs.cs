@@ -29,7 +29,7 @@ namespace ZALRELIN.AppData.Device
         /// <param name="total"></param>
         /// <param name="userState"></param>
         public DetailProgressChangedEventArgs(int current, int total, object userState)
-            : this(100 * current / total, userState, current, total)
+            : this(total == 0 ? 100 : 100 * current / total, userState, current, total)
         { }
 
         /// <summary>

@@ -33,13 +33,16 @@ namespace ZALRELIN.AppData.Device
 
         public static void Write(string message, LogerLevel level)
         {
-            try
+            if ((LogerLevel & level) == level)
             {
-                System.Diagnostics.Trace.Write(message);
-                System.Diagnostics.Trace.Flush();
-            }
-            catch (Exception)
-            {
+                try
+                {
+                    System.Diagnostics.Trace.Write(message);
+                    System.Diagnostics.Trace.Flush();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 

@@ -67,11 +67,10 @@ namespace ZALRELIN.AppData.Device
         {
             get
             {
-                // The lazy creation is not locked, so two threads can each receive a different
-                // lock object.
+                // Only the first object stored is kept, so every thread receives the same one.
                 if (syncRoot == null)
                 {
-                    syncRoot = new object();
+                    System.Threading.Interlocked.CompareExchange(ref syncRoot, new object(), null);
                 }
                 return syncRoot;
             }

@@ -85,6 +85,8 @@ namespace ZALRELIN.AppData.Device
 
 			private bool useThreadPool;
 			private object syncRoot;
+			// 线程池方式下正在执行队列的线程
+			private int drainThreadId;
 
 			// 线程等待结束标志访问同步栓
 			private readonly object endLoopSyncRoot = new Object();
@@ -197,6 +199,7 @@ namespace ZALRELIN.AppData.Device
             public void ThreadProc(object param)
 			{
 				ICommand invoker;
+				drainThreadId = Thread.CurrentThread.ManagedThreadId;
 				while (!EndLoop)
 				{
 					// 从工作项目列表中取命令
@@ -209,7 +212,11 @@ namespace ZALRELIN.AppData.Device
 						invoker = null;
 						lock (workItemQueue.SyncRoot)
 						{
-							invoker = (ICommand)workItemQueue.Dequeue();
+							// RemoveTask may have emptied the queue since the check above.
+							if (workItemQueue.Count > 0)
+							{
+								invoker = (ICommand)workItemQueue.Dequeue();
+							}
 						}
 						// 执行命令
 						lock (syncRoot)
@@ -220,7 +227,17 @@ namespace ZALRELIN.AppData.Device
 								owner.OnTaskExecuting(args);
 								if (!args.Cancel)
 								{
-									invoker.Execute();
+									// A command that throws is traced, and the worker goes on
+									// with the rest of the queue.
+									try
+									{
+										invoker.Execute();
+									}
+									catch (Exception e)
+									{
+										System.Diagnostics.Trace.WriteLine("Synchronizer execute exception: " + e.Message);
+										System.Diagnostics.Trace.Write(e.StackTrace);
+									}
 								}
 							}
 						}
@@ -234,7 +251,16 @@ namespace ZALRELIN.AppData.Device
 					// 线程等待通知
 					if (useThreadPool)
 					{
-						EndLoop = true;
+						// The drain ends only while the queue is still empty under its lock, so
+						// EnqueueTask either sees it running or starts a new one.
+						lock (workItemQueue.SyncRoot)
+						{
+							if (workItemQueue.Count == 0)
+							{
+								drainThreadId = 0;
+								EndLoop = true;
+							}
+						}
 					}
 					else
 					{
@@ -252,17 +278,17 @@ namespace ZALRELIN.AppData.Device
 				lock (workItemQueue.SyncRoot)
 				{
 					workItemQueue.Enqueue(task);
-				}
-				// In pool mode a new drain is started only when none is running. Otherwise the
-				// waiting dedicated thread is woken.
-				if (useThreadPool && EndLoop)
-				{
-					EndLoop = false;
-					Start();
-				}
-				else
-				{
-					resetEvent.Set();
+					// In pool mode a new drain is started only when none is running. Otherwise the
+					// waiting dedicated thread is woken.
+					if (useThreadPool && EndLoop)
+					{
+						EndLoop = false;
+						Start();
+					}
+					else
+					{
+						resetEvent.Set();
+					}
 				}
 			}
 
@@ -280,8 +306,9 @@ namespace ZALRELIN.AppData.Device
 						return false;
 					}
 					bool isHave = false;
-					// The non-generic Queue cannot remove from the middle, so it is rebuilt
-					// without every reference-equal entry, including duplicates.
+					// The non-generic Queue cannot remove from the middle, so it is refilled
+					// without every reference-equal entry, including duplicates. The same queue
+					// object is kept, so every thread goes on locking the same SyncRoot.
 					System.Collections.Queue tempQueue = new Queue();
 					while (workItemQueue.Count > 0)
 					{
@@ -295,7 +322,10 @@ namespace ZALRELIN.AppData.Device
 							isHave = true;
 						}
 					}
-					workItemQueue = tempQueue;
+					foreach (object one in tempQueue)
+					{
+						workItemQueue.Enqueue(one);
+					}
 
 					return isHave;
 				}
@@ -359,9 +389,9 @@ namespace ZALRELIN.AppData.Device
 			{
 				get
 				{
-					// This requires the dedicated thread to have been created; in pool mode
-					// workingThread stays null.
-					return workingThread.ManagedThreadId;
+					// In pool mode workingThread stays null: this is then the thread-pool thread
+					// draining the queue, or 0 while none is.
+					return workingThread != null ? workingThread.ManagedThreadId : drainThreadId;
 				}
 			}
 
@@ -510,8 +540,8 @@ namespace ZALRELIN.AppData.Device
 		{
 			get
 			{
-				// This is true only on the dedicated worker thread.
-				return Thread.CurrentThread.ManagedThreadId == workThread.ThreadId;
+				// This is false only on the worker thread, where a command can run directly.
+				return Thread.CurrentThread.ManagedThreadId != workThread.ThreadId;
 			}
 		}
 
