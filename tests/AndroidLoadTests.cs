@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 using ZALRELIN.AppData.Device;
+using ZALRELIN.AppData.Device.Base;
 using ZALRELIN.AppData.IOS;
 
 namespace Security.Tests
@@ -83,6 +84,16 @@ namespace Security.Tests
 
             Assert.Equal(3, wechat.Threads.Count);
             Assert.Equal(6, wechat.MsgTotalCount);
+
+            IWeChatMsgItem added = alice.WeChatMsgItems.Add("wxid_alice", 1, 0, 9, DateTime.Now, "Added later", 0, 1, 0, null);
+            Assert.Equal("Added later", added.Msg);
+            Assert.Equal(1, added.Type);
+            Assert.Equal("mp4", added.WeChatAttachments.Add("clip.dat", null, WeChatAttachmentType.Video).Extension);
+            Assert.Null(added.WeChatAttachments.Find("none.pic_thum"));
+            using (AndroidWeChatMessage live = new AndroidWeChatMessage(messages))
+            {
+                Assert.Equal(2, live.GetWeChatChatMsgCount("wxid_alice"));
+            }
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Security.Tests
                 Friend("wxid_stranger", 4, Remark(0x0a, "Not a contact")));
 
             Exec(Place("Documents/" + AccountDir + "/session/session.db", false),
-                "CREATE TABLE SessionAbstract(UsrName TEXT, CreateTime INTEGER, unreadcount INTEGER, ConStrRes1 TEXT, ConStrRes2 BLOB)",
+                "CREATE TABLE SessionAbstract(UsrName TEXT, CreateTime INTEGER, unreadcount INTEGER, ConStrRes1 TEXT, ConStrRes2 BLOB, ConIntRes1 INTEGER, ConIntRes2 INTEGER)",
                 Session(Alice, T0 + 60), Session(Room, T0 + 200), Session("weixin", T0 + 300));
 
             Exec(Place("Documents/" + AccountDir + "/DB/MM.sqlite", false),
@@ -121,7 +121,7 @@ namespace Security.Tests
 
         private static string Session(string userName, long time)
         {
-            return string.Format("INSERT INTO SessionAbstract VALUES('{0}', {1}, 0, 'session/data/{2}/1.session', NULL)", userName, time, Md5(userName));
+            return string.Format("INSERT INTO SessionAbstract VALUES('{0}', {1}, 0, 'session/data/{2}/1.session', NULL, 0, 0)", userName, time, Md5(userName));
         }
 
         private static string ChatTable(string chatId)

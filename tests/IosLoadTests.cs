@@ -69,6 +69,29 @@ namespace Security.Tests
             Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(IosBackup.T0 + 100).LocalDateTime, room.WeChatMsgItems[0].MsgTime);
 
             Assert.Equal(6, wechat.MsgTotalCount);
+            Assert.Null(((IMobileStatistics)wechat.Threads).LoadStat(null, null));
+
+            IWeChatMsgItem added = alice.WeChatMsgItems.Add(IosBackup.Alice, 1, 0, 9, DateTime.Now, "Added later", 0, 1, 0, null);
+            Assert.Equal("Added later", added.Msg);
+            Assert.Equal(1, added.Type);
+            IWeChatAttachment video = added.WeChatAttachments.Add("clip.dat", null, WeChatAttachmentType.Video);
+            Assert.Equal("mp4", video.Extension);
+            Assert.Null(added.WeChatAttachments.Find("none.pic_thum"));
+        }
+
+        [Fact]
+        public void UpdateItemStoresTheMessagesOfANewChat()
+        {
+            IosBackup backup = new IosBackup();
+            string dir = "Documents/" + backup.AccountDir;
+            BaseWeChatChatRecord chat = new BaseWeChatChatRecord { chatid = "wxid_new", modifytime = DateTime.Now };
+            chat.msglist = new List<BaseWeChatMsgRecord> { new BaseWeChatMsgRecord { msg = "Stored", modifytime = DateTime.Now, type = 1 } };
+            using (WeChatMessage messages = new WeChatMessage(backup.Place(dir + "/DB/MM.sqlite", false), backup.Place(dir + "/session/session.db", false),
+                backup.Place(dir + "/DB/WCDB_Contact.sqlite", true), backup.AccountDir, false))
+            {
+                Assert.Equal(1, messages.UpdateItem(new BaseWeChatMessageThreadItem<BaseWeChatChatRecord>(chat)));
+                Assert.Equal(1, messages.GetWeChatChatMsgCount("wxid_new"));
+            }
         }
 
         [Fact]
@@ -103,6 +126,7 @@ namespace Security.Tests
                 Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(t + 50).LocalDateTime, chats[0].modifytime);
                 Assert.True(chats[0].isdeleted);
                 Assert.Equal("in the group", chats[1].msglist[0].msg);
+                Assert.Equal("wxid_bob", chats[1].msglist[0].sender);
                 Assert.Equal(4, deleted.GetWeChatMsgTotalCount());
             }
         }

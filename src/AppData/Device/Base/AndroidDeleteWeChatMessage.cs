@@ -180,9 +180,8 @@ namespace ZALRELIN.AppData.Device.Base
         public IList<BaseWeChatChatRecord> GetItems()
         {
             List<BaseWeChatChatRecord> items = new List<BaseWeChatChatRecord>();
-            // Builds one chat per distinct aux_index. Because of the GROUP BY, the timestamp taken
-            // for each group is not guaranteed to be its latest one.
-            var sql = $"select aux_index as username, timestamp as lmodifytime from {msgDb} group by aux_index order by timestamp";
+            // Builds one chat per distinct aux_index, timed by its latest message.
+            var sql = $"select aux_index as username, max(timestamp) as lmodifytime from {msgDb} group by aux_index order by lmodifytime";
             var list = msghelper.ExecuteDataList<ChatInfo>(sql);
             foreach (var chatinfo in list)
             {
@@ -191,7 +190,7 @@ namespace ZALRELIN.AppData.Device.Base
                 if (chatinfo.username.Equals("weixin", StringComparison.InvariantCultureIgnoreCase) ||
                         chatinfo.username.StartsWith("gh_"))
                     continue;
-                // A chat that fails to build is dropped silently, and the rest still load.
+                // A chat that fails to build is logged and dropped, and the rest still load.
                 try
                 {
                     BaseWeChatChatRecord item = new BaseWeChatChatRecord();
@@ -200,9 +199,9 @@ namespace ZALRELIN.AppData.Device.Base
                     items.Add(item);
 
                 }
-                catch
+                catch (Exception e)
                 {
-
+                    Loger.WriteLine(string.Format("GetItems {0} failed: {1}", chatinfo.username, e), LogerLevel.Error);
                 }
             }
 

@@ -65,7 +65,7 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 try
                 {
-                    var sql = string.Format("select count(*) from message where talkerId='{0}'", wechatid.Replace("'", "''"));
+                    var sql = string.Format("select count(*) from message where talker='{0}'", wechatid.Replace("'", "''"));
                     count = msghelper.ExecuteIntScalar(sql);
                 }
                 catch (Exception e)
@@ -143,7 +143,7 @@ namespace ZALRELIN.AppData.Device.Base
             List<BaseWeChatChatRecord> items = new List<BaseWeChatChatRecord>();
             // Only message types up to 10000 decide which talkers become chats. GetWeChatMsgItems
             // still loads every type for each chosen talker.
-            var sql = "select talker as username, createTime as lmodifytime from message where type <= 10000 group by talker order by createTime";
+            var sql = "select talker as username, max(createTime) as lmodifytime from message where type <= 10000 group by talker order by lmodifytime";
             var list = msghelper.ExecuteDataList<ChatInfo>(sql);
 
             foreach (var chatinfo in list)
@@ -153,7 +153,7 @@ namespace ZALRELIN.AppData.Device.Base
                 if (chatinfo.username.Equals("weixin", StringComparison.InvariantCultureIgnoreCase) ||
                         chatinfo.username.StartsWith("gh_"))
                     continue;
-                // A chat that fails to build is dropped silently.
+                // A chat that fails to build is logged and dropped.
                 try
                 {
 
@@ -163,9 +163,9 @@ namespace ZALRELIN.AppData.Device.Base
                     items.Add(item);
 
                 }
-                catch
+                catch (Exception e)
                 {
-
+                    Loger.WriteLine(string.Format("GetItems {0} failed: {1}", chatinfo.username, e), LogerLevel.Error);
                 }
             }
             if (list != null)

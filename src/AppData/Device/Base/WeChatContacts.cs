@@ -161,9 +161,8 @@ namespace ZALRELIN.AppData.Device.Base
         }
 
         /// <summary>
-        /// A match on either field counts. Two records whose wechatid is null on both sides compare
-        /// equal, so a recovered contact with no parsed id is treated as already present whenever
-        /// any listed record also lacks an id.
+        /// A match on either field counts. A record with no parsed wechatid matches on its username
+        /// alone.
         /// </summary>
         private bool IsInList(BaseWeChatContactRecord record, List<BaseWeChatContactRecord> contactlist)
         {
@@ -172,7 +171,7 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 foreach(BaseWeChatContactRecord c in contactlist)
                 {
-                    if (record.username == c.username || record.wechatid == c.wechatid)
+                    if (record.username == c.username || (!string.IsNullOrEmpty(record.wechatid) && record.wechatid == c.wechatid))
                     {
                         bRet  = true;
                         break;
@@ -220,9 +219,8 @@ namespace ZALRELIN.AppData.Device.Base
         /*清空*/
         public int ClearAll()
         {
-            // This uses type >= 2 without excluding type 4, so it can delete rows that GetItems
-            // never returns.
-            return helper.ExecuteNonQuery("delete from Friend where type >= 2");
+            // The same filter as GetItems, so only rows it returns are deleted.
+            return helper.ExecuteNonQuery("delete from Friend where type >= 2 and type != 4");
         }
 
         public void BeginUpdate()
@@ -492,7 +490,7 @@ namespace ZALRELIN.AppData.Device.Base
                             namelth = byimage[i - 1];
                             hdimage = UTF8Encoding.UTF8.GetString(byimage, (i + 1), (namelth));
                             headlist.Add(hdimage);
-                            offset += namelth;
+                            offset = i + namelth;
                             i = offset;
                         }
                     }

@@ -334,6 +334,8 @@ namespace ZALRELIN.AppData.Device.Base
             record.chatid = chatid;
             record.msg = msg;
             record.modifytime = DateTimeUtils.DateTimeFrom1970(modifytime);
+            // The chat id is the sender unless a group message names its own below.
+            record.sender = record.chatid;
             // For group chats the text before the first colon is split off as the sender id. A
             // colon at position 0 leaves the message whole.
             if (!string.IsNullOrEmpty(chatid) && chatid.EndsWith("@chatroom"))
@@ -346,9 +348,6 @@ namespace ZALRELIN.AppData.Device.Base
                     record.msg = msg.Substring(nPos + 1, length);
                 }
             }
-            // This overwrites the sender parsed above, so every recovered message ends up with the
-            // chat id as sender.
-            record.sender = record.chatid;
             record.msgType = WeChatAttachmentType.Normal;
             record.isdeleted = isdeleted;
         }

@@ -268,9 +268,9 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     chatitem.msglist = GetWeChatMsgItems(chatitem.chatid);
                     chatlist.Add(chatitem);
                 }
-                catch
+                catch (Exception e)
                 {
-
+                    Loger.WriteLine(string.Format("GetItems {0} failed: {1}", _info.username, e), LogerLevel.Error);
                 }
             }
 
@@ -329,7 +329,9 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                                          new SQLiteParameter("@strres", item.Record.strres),
                                           new SQLiteParameter("@byres", item.Record.byres));
                     string sql = string.Format(CreateChatMsgTable, talbename);
-                    num = msghelper.ExecuteNonQuery(sql);
+                    msghelper.ExecuteNonQuery(sql);
+                    // CREATE TABLE affects no rows, so success is whether the table now exists.
+                    num = msghelper.TableExists(talbename) ? 1 : 0;
                 }
                 else
                 {
@@ -337,8 +339,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     // messages get inserted when it is 1.
                     num = msgtalbeexsists;
                 }
-                // Inserts are gated on num being positive. If the CREATE TABLE statement reports 0
-                // affected rows, that is taken as a failure.
+                // Inserts are gated on num being positive, that is on the message table existing.
                 if (num > 0)
                 {
                     #region insert messages

@@ -23,15 +23,15 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
         /// <summary>
-        /// Builds the record from the message's chat id, local id and attachment type plus the
-        /// given file and thumbnail paths.
+        /// Builds the record from the message's chat id and local id plus the given attachment type
+        /// and file and thumbnail paths.
         /// </summary>
-        public AndroidWeChatAttachment(AndroidWeChatMsgItem msgItem, string filePath, string thumbpath)
+        public AndroidWeChatAttachment(AndroidWeChatMsgItem msgItem, string filePath, string thumbpath, WeChatAttachmentType msgType)
             : this(msgItem)
         {
             // AccDir is never assigned in this class, so it still holds its default value when
             // passed to the record here.
-            this.Record.From(this.AccDir, msgItem.ChatId, msgItem.LocalId, msgItem.AttachmentType, filePath, thumbpath);
+            this.Record.From(this.AccDir, msgItem.ChatId, msgItem.LocalId, msgType, filePath, thumbpath);
         }
 
         /// <summary>
@@ -214,11 +214,11 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
         /// <summary>
-        /// Returns true for every attachment type except WeChatAttachmentType.File.
+        /// Returns true only for WeChatAttachmentType.File.
         /// </summary>
         public bool IsFile
         {
-            get { return (this.msgItem.AttachmentType != WeChatAttachmentType.File); }
+            get { return (this.msgItem.AttachmentType == WeChatAttachmentType.File); }
         }
 
         public long Size
@@ -303,12 +303,11 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
         /// <summary>
-        /// Builds the attachment for the list's message item and appends it; msgType is not used,
-        /// since the type comes from the message item.
+        /// Builds the attachment of the given type for the list's message item and appends it.
         /// </summary>
         public AndroidWeChatAttachment Add(string filePath, string thumbpath, WeChatAttachmentType msgType)
         {
-            AndroidWeChatAttachment attachment = new AndroidWeChatAttachment(smsItem, filePath, thumbpath);
+            AndroidWeChatAttachment attachment = new AndroidWeChatAttachment(smsItem, filePath, thumbpath, msgType);
 
             Add(attachment);
 
@@ -353,9 +352,8 @@ namespace ZALRELIN.AppData.Device.IOS
         {
             foreach (IWeChatAttachment itor in this)
             {
-                // A null thumbnail path makes GetFileName return null, and calling Equals on that
-                // throws.
-                if (Common.UnixPath.GetFileName(itor.Thumbpath).Equals((string)thumbname, StringComparison.InvariantCultureIgnoreCase))
+                // A null thumbnail path gives a null file name, which matches nothing.
+                if (string.Equals(Common.UnixPath.GetFileName(itor.Thumbpath), (string)thumbname, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return itor;
                 }

@@ -20,7 +20,7 @@ namespace ZALRELIN.AppData.Device.IOS
         internal AndroidWeChatContactItem(AndroidWeChatManager manager, BaseWeChatContactRecord record)
             : base(record)
         {
-
+            this.AndroidWeChatManager = manager;
         }
 
         /// <summary>

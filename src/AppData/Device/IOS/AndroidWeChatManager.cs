@@ -114,6 +114,8 @@ namespace ZALRELIN.AppData.Device.IOS
             {
                 if (threads == null || threads.SyncState != SyncState.Loaded)
                 {
+                    if (threads == null)
+                        threads = new AndroidWeChatThreadList(this);
                     // Load returns null when the list is already loaded, so the wait is skipped in
                     // that case.
                     IAsyncTask task = threads.Load(null, null);

@@ -34,8 +34,7 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
         /// <summary>
-        /// Fills the record from the arguments. Message text and type are left as the record's
-        /// defaults.
+        /// Fills the record from the arguments.
         /// </summary>
         internal AndroidWeChatMsgItem(AndroidWeChatThread thread, string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des, string sender)
             : this(thread)
@@ -45,7 +44,9 @@ namespace ZALRELIN.AppData.Device.IOS
             LocalId = localid;
             ServerId = servierid;
             MsgTime = modifytime;
+            Msg = msg;
             Status = status;
+            Type = type;
             Des = des;
             Sender = sender;
         }

@@ -41,7 +41,7 @@ namespace ZALRELIN.AppData.Device.IOS
         public WeChatAttachment Add(string filePath, string thumbpath, WeChatAttachmentType msgType)
         {
             // The attachment is tied to the owning message, not to the caller.
-            WeChatAttachment attachment = new WeChatAttachment(smsItem, filePath, thumbpath);
+            WeChatAttachment attachment = new WeChatAttachment(smsItem, filePath, thumbpath, msgType);
             Add(attachment);
             return attachment;
         }
@@ -87,7 +87,7 @@ namespace ZALRELIN.AppData.Device.IOS
             foreach (IWeChatAttachment attachment in this)
             {
                 // The cast means a non-string argument throws here instead of simply not matching.
-                if (UnixPath.GetFileName(attachment.Thumbpath).Equals((string)thumbname, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(UnixPath.GetFileName(attachment.Thumbpath), (string)thumbname, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return attachment;
                 }

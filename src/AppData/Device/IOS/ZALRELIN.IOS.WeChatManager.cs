@@ -44,6 +44,8 @@ namespace ZALRELIN.AppData.Device.IOS
 				// null when the list is already Loaded, so the task is checked before waiting.
 				if (threads == null || threads.SyncState != SyncState.Loaded)
 				{
+					if (threads == null)
+						threads = new WeChatThreadList(this);
 					IAsyncTask task = threads.Load(null, null, false);
 					if (task != null)
 						task.WaitDone();
@@ -260,7 +262,9 @@ namespace ZALRELIN.AppData.Device.IOS
 		public IAsyncTask LoadStat(SyncCompletedHandler completed, object userState)
 		{
 			AsyncTask task = GetLoadStat(completed, userState);
-			task.Start();
+			// The statistic task can be null, so it is started only when one exists.
+			if (task != null)
+				task.Start();
 			return task;
 		}
 
@@ -280,7 +284,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
 		public IAsyncTask Save(SyncCompletedHandler callback, object userStat)
 		{
-			return Save(callback, null, null);
+			return Save(callback, null, userStat);
 		}
 
 		public IAsyncTask Save(SyncCompletedHandler completed, SyncItemCompletedHandler itemCallback, object userState)
@@ -710,14 +714,14 @@ namespace ZALRELIN.AppData.Device.IOS
 		internal WeChatMsgItem(WeChatThread thread, string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des , string sender)
 			: this(thread)
 		{
-			// Msg and Type are not set from the msg and type arguments here, so they keep the
-			// record's defaults.
 			ChatId = chatid;
 			TableId = tableid;
 			LocalId = localid;
 			ServerId = servierid;
 			MsgTime = modifytime;
+			Msg = msg;
 			Status = status;
+			Type = type;
 			Des = des;
             Sender = sender;
         }
@@ -1220,16 +1224,16 @@ namespace ZALRELIN.AppData.Device.IOS
 			this.msgItem = msgItem;
 		}
 
-		public WeChatAttachment(WeChatMsgItem msgItem, string filePath, string thumbpath)
+		public WeChatAttachment(WeChatMsgItem msgItem, string filePath, string thumbpath, WeChatAttachmentType msgType)
 			: this(msgItem)
 		{
 			// The account directory is read from the message's thread owner when the attachment is
 			// built, so the message must already belong to a thread whose manager has AccountDir
 			// set.
 			this.AccDir = msgItem.Thread.Owner.AccountDir;
-			// The record is built from the account directory, chat id, local id and attachment
-			// type of the message together with the given paths.
-			Record.From(AccDir, msgItem.ChatId, msgItem.LocalId, msgItem.AttachmentType, filePath, thumbpath);
+			// The record is built from the account directory, chat id and local id of the message
+			// together with the given attachment type and paths.
+			Record.From(AccDir, msgItem.ChatId, msgItem.LocalId, msgType, filePath, thumbpath);
 		}
 
 		public WeChatAttachment(WeChatMsgItem msgItem, ZALRELIN.AppData.Device.Base.BaseWeChatAttachmentRecord newRecord)
@@ -1380,7 +1384,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
 		public bool IsFile
 		{
-			get { return msgItem.AttachmentType == WeChatAttachmentType.File ? false : true; }
+			get { return msgItem.AttachmentType == WeChatAttachmentType.File; }
 		}
 
 		public long Size
