@@ -33,3 +33,8 @@ void CFStringGetCharacters(const CFString *s, CFRange range, uint16_t *buffer)
 {
 	memcpy(buffer, s->chars + range.location, range.length * sizeof(uint16_t));
 }
+
+void CFRelease(CFString *s)
+{
+	free(s);
+}

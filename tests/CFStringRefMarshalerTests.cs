@@ -15,6 +15,7 @@ namespace Security.Tests
 
             Assert.NotEqual(IntPtr.Zero, native);
             Assert.Equal("Grüße, 微信 😀", marshaler.MarshalNativeToManaged(native));
+            marshaler.CleanUpNativeData(native);
             Assert.Equal(IntPtr.Zero, marshaler.MarshalManagedToNative(null));
             Assert.Equal(IntPtr.Zero, marshaler.MarshalManagedToNative(""));
         }

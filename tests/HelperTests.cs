@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SQLite;
@@ -16,6 +17,13 @@ namespace Security.Tests
     {
         public long id;
         public string name;
+    }
+
+    public class Aged
+    {
+        public long id;
+        public string name;
+        public int? age;
     }
 
     public class HelperTests
@@ -44,6 +52,12 @@ namespace Security.Tests
                 Assert.Equal("Cyd", helper.ExecuteDataItem<Person>("SELECT * FROM person WHERE id = 3").name);
                 Assert.Equal(1, helper.UpdateTableByDataItem("person", DataItemState.Deleted, new Person { id = 3, name = "Cyd" }, null));
                 Assert.Equal(new List<int> { 1, 2 }, helper.ExecuteList<int>("SELECT id FROM person ORDER BY id"));
+                Assert.ThrowsAny<SQLiteException>(() => helper.ExecuteQuery("SELEC id FROM person"));
+
+                helper.ExecuteNonQuery("CREATE TABLE aged(id INTEGER PRIMARY KEY, name TEXT, age INTEGER)");
+                Assert.Equal(2, helper.UpdateDataList("aged", new List<Aged> { new Aged { id = 1, name = "Ann", age = 30 }, new Aged { id = 2 } }));
+                Assert.Equal(30, helper.ExecuteDataItem<Aged>("SELECT * FROM aged WHERE id = 1").age);
+                Assert.Null(helper.ExecuteDataItem<Aged>("SELECT * FROM aged WHERE id = 2").age);
             }
         }
 
@@ -231,6 +245,14 @@ namespace Security.Tests
             Assert.Equal("Documents/abc/Img", UnixPath.GetDirectoryName("Documents/abc/Img/3.pic"));
             Assert.Equal(Path.Combine("root", "ab", "ab12"), PathUtils.Combine("root", "ab", "ab12"));
             Assert.True(PathUtils.PathEqual("/tmp/a/", "/tmp/a"));
+            Assert.Equal(new[] { 0, 1, 2 }, new HashSet<int> { 1, 2 }.ToArray(1));
+        }
+
+        [Fact]
+        public void Utf8CheckAcceptsFourByteCharacters()
+        {
+            Assert.True(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("Hi 😀")).IsUTF8Encoding());
+            Assert.False(new MemoryStream(new byte[] { 0x48, 0xF0, 0x9F, 0x98 }).IsUTF8Encoding());
         }
     }
 }

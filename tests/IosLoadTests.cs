@@ -77,6 +77,14 @@ namespace Security.Tests
             IWeChatAttachment video = added.WeChatAttachments.Add("clip.dat", null, WeChatAttachmentType.Video);
             Assert.Equal("mp4", video.Extension);
             Assert.Null(added.WeChatAttachments.Find("none.pic_thum"));
+
+            IDataItem first = (IDataItem)alice.WeChatMsgItems[0];
+            first.AcceptChanges();
+            first.SetModified();
+            alice.WeChatMsgItems[0].Msg = "Edited";
+            first.Delete();
+            first.RejectChanges();
+            Assert.Equal("Hello from Alice", alice.WeChatMsgItems[0].Msg);
         }
 
         [Fact]

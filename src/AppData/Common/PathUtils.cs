@@ -138,16 +138,20 @@ namespace ZALRELIN.AppData.Common
                         }
                         else
                         {
-                            // A match that does not end on a separator keeps the rest as is: root
-                            // "/abc" and sub "/abcd/e" give "d\e" on Windows.
-                            return subPath.Substring(rootPath.Length).Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
+                            // A match that does not end on a separator is a sibling, not a sub
+                            // path: root "/abc" and sub "/abcd/e" give "/abcd/e" back.
+                            return subPath;
                         }
                     }
                     else //equals "/abc", "/abc"
                     {
-                        // Covers sub equal to root and sub equal to root plus one trailing
-                        // character.
-                        return string.Empty;
+                        // Covers sub equal to root and sub equal to root plus a trailing
+                        // separator; root plus another character is a sibling.
+                        char ch = subPath.Length > rootPath.Length ? subPath[rootPath.Length] : Path.DirectorySeparatorChar;
+                        if (ch == Path.DirectorySeparatorChar || ch == Path.AltDirectorySeparatorChar)
+                        {
+                            return string.Empty;
+                        }
                     }
                 }
             }

@@ -156,7 +156,11 @@ namespace ZALRELIN.AppData.Device
             if (owner != null && newRecord != null)
             {
                 owner.RaiseItemChanging(this, DataItemAction.Delete);
-                oldRecord = newRecord;
+                // A modified item keeps its original record, so a rollback restores that.
+                if (oldRecord == null)
+                {
+                    oldRecord = newRecord;
+                }
                 newRecord = null;
                 owner.RaiseItemChanged(this, DataItemAction.Delete);
             }

@@ -230,7 +230,10 @@ namespace ZALRELIN.AppData.Device
             }
             set
             {
-                list[index] = (T)value;
+                // The new item is attached, so its later changes are tracked like any other.
+                T item = (T)value;
+                item.Attach(this);
+                list[index] = item;
             }
         }
 

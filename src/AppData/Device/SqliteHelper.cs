@@ -529,9 +529,11 @@ namespace ZALRELIN.AppData.Device
                     command.Fill(table);
                 }
             }
-            catch
+            catch (Exception e)
             {
-                //No action
+                // A failed query is logged and passed on, so it is not taken for an empty result.
+                Loger.WriteLine("ExecuteQuery failed: " + e.Message, LogerLevel.Error);
+                throw;
             }
             finally
             {

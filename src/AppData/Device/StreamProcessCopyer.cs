@@ -132,7 +132,8 @@ namespace ZALRELIN.AppData.Device
             int readCount;
             long hasRead = 0;
 
-            long fileLength = srcStream.Length;
+            // A stream that cannot seek has no length; the copy reads it to its end all the same.
+            long fileLength = srcStream.CanSeek ? srcStream.Length : -1;
 
             while ((readCount = srcStream.Read(buffer, 0, buffer.Length)) > 0)
             {

@@ -145,6 +145,11 @@ namespace ZALRELIN.AppData.Serialization
             {
                 value = System.Convert.ChangeType(value, dataType);
             }
+            else if (Nullable.GetUnderlyingType(dataType) != null)
+            {
+                // A nullable member takes the value converted to its underlying type.
+                value = System.Convert.ChangeType(value, Nullable.GetUnderlyingType(dataType));
+            }
 
             return value;
         }
@@ -293,15 +298,15 @@ namespace ZALRELIN.AppData.Serialization
                 FieldInfo fieldInfo = pair.Key as FieldInfo;
                 if (fieldInfo != null)
                 {
-                    // A null member value fails when stored into a value-type column.
-                    row[pair.Value] = fieldInfo.GetValue(obj);
+                    // A null member value is stored as DBNull, which is what a column takes.
+                    row[pair.Value] = fieldInfo.GetValue(obj) ?? DBNull.Value;
                 }
                 else
                 {
                     PropertyInfo propInfo = pair.Key as PropertyInfo;
                     if (propInfo != null)
                     {
-                        row[pair.Value] = propInfo.GetValue(obj, null);
+                        row[pair.Value] = propInfo.GetValue(obj, null) ?? DBNull.Value;
                     }
                 }
             }
@@ -360,9 +365,10 @@ namespace ZALRELIN.AppData.Serialization
 
             DataColumn column = table.Columns[columnName];
             // An existing column of the same name is reused even if its type differs.
+            // A table has no nullable column types, so a nullable member gets its underlying type.
             if (column == null)
             {
-                column = table.Columns.Add(columnName, dataType);
+                column = table.Columns.Add(columnName, Nullable.GetUnderlyingType(dataType) ?? dataType);
             }
 
             this.columns.Add(memberInfo, column);

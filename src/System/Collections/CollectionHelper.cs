@@ -29,7 +29,8 @@ namespace System.Collections
 			// Collections that also implement ICollection take the locked copy above.
 			if (coll != null) return ToArray<T>(coll);
 
-			T[] arrData = new T[This.Count];
+			// The copy starts at index, so the array has room for index items before it.
+			T[] arrData = new T[This.Count + index];
 			This.CopyTo(arrData, index);
 			return arrData;
 		}

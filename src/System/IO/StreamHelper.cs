@@ -121,6 +121,11 @@ namespace System.IO
 							leftToRead = 2;
 							continue;
 						}
+						else if (CHARBetween(c, 0xf0, 0xf4))
+						{
+							leftToRead = 3;
+							continue;
+						}
 						return false;
 					}
 					else

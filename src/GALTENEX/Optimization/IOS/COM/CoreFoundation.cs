@@ -21,6 +21,9 @@ namespace GALTENEX.Optimization.IOS.COM
 		[DllImport(Constants.CoreFoundationLibrary)]
 		internal static extern long CFStringGetLength(IntPtr theString);
 
+		[DllImport(Constants.CoreFoundationLibrary)]
+		internal static extern void CFRelease(IntPtr cf);
+
 		[DllImport(Constants.CoreFoundationLibrary, CharSet = CharSet.Unicode)]
 		internal static extern void CFStringGetCharacters(IntPtr theString, CFRange range, [Out] char[] buffer);
 	}

@@ -33,6 +33,11 @@ namespace GALTENEX.Optimization.IOS.Interop
 
 		public void CleanUpNativeData(IntPtr pNativeData)
 		{
+			// Releases the string that MarshalManagedToNative created.
+			if (pNativeData != IntPtr.Zero)
+			{
+				CoreFoundation.CFRelease(pNativeData);
+			}
 		}
 
 		public void CleanUpManagedData(object managedObj)
