@@ -65,6 +65,8 @@ namespace Security.Tests
             IWeChatThread alice = wechat.Threads.Find("wxid_alice");
             Assert.Equal(new[] { "Hi owner", "Deleted from Alice", "Hi Alice" }, alice.WeChatMsgItems.Select(m => m.Msg));
             Assert.Equal(new[] { false, true, false }, alice.WeChatMsgItems.Select(m => m.IsDeleted));
+            Assert.Equal("wxid_alice", alice.WeChatMsgItems[1].Sender);
+            Assert.Equal("Ali", alice.WeChatMsgItems[1].SenderName);
             Assert.Equal("wxid_alice", alice.WeChatMsgItems[0].Sender);
             Assert.Equal(1, alice.WeChatMsgItems[0].Des);
             Assert.True(string.IsNullOrEmpty(alice.WeChatMsgItems[2].Sender));
@@ -94,6 +96,9 @@ namespace Security.Tests
             {
                 Assert.Equal(2, live.GetWeChatChatMsgCount("wxid_alice"));
             }
+
+            Assert.True(manager.LoadData(BackupAppKind.Wechat, new IosBackup().Folder, "udid", null, null).WaitDone());
+            Assert.Equal(IosBackup.Owner, manager.WeChatManager.Account.Id);
         }
     }
 }

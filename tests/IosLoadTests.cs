@@ -103,6 +103,18 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void LoadDataWithoutAnAccountFileFails()
+        {
+            IosBackup backup = new IosBackup();
+            File.Delete(backup.Place("Documents/LocalInfo.lst", false));
+            SyncCompletedEventArgs result;
+            Load(backup, false, out result);
+
+            Assert.Equal(SyncResult.Failed, result.Result);
+            Assert.Null(result.Error);
+        }
+
+        [Fact]
         public void MessageTotalAfterDeletedLoadCountsLiveMessagesToo()
         {
             SyncCompletedEventArgs result;

@@ -15,7 +15,7 @@ namespace ZALRELIN.AppData.IOS
 
         /// <summary>
         /// Returns null when the backup folder is missing or the kind is not Wechat. The iOS
-        /// manager is created once and reused, so later calls keep the first path and uuid.
+        /// manager is reused only for the same backup path and uuid.
         /// </summary>
         public IAsyncTask LoadData(BackupAppKind appKind, string backupPathWithUUID, string uuid,
                                     SyncCompletedHandler callback, object userState, bool loadDeleted = false)
@@ -26,7 +26,8 @@ namespace ZALRELIN.AppData.IOS
             {
                 if (appKind == BackupAppKind.Wechat)
                 {
-                    if (wechatmanager == null)
+                    WeChatManager iosmanager = wechatmanager as WeChatManager;
+                    if (iosmanager == null || iosmanager.BackupPath != backupPathWithUUID || iosmanager.UUID != uuid)
                     {
                         wechatmanager = new WeChatManager(backupPathWithUUID, uuid);
                     }

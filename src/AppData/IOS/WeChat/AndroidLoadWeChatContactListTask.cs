@@ -26,7 +26,9 @@ namespace ZALRELIN.AppData.IOS.WeChat
         {
             this.owner = owner;
             this.forceReload = forceReload;
-            owner.SyncState = SyncState.Loading;
+            // A loaded list keeps its state unless a reload is forced, so OnWork can skip it.
+            if (forceReload || owner.SyncState != SyncState.Loaded)
+                owner.SyncState = SyncState.Loading;
         }
         #endregion
 

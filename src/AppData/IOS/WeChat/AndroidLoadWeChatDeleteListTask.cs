@@ -55,7 +55,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             try
             {
                 // Needs the account id, so the account must already be loaded; a null Account
-                // throws and the empty catch below hides it.
+                // throws and is logged below.
                 using (IWeChatMessage weChatMessage = WeChatUtils.GetAndroidDeleteWechatDB(owner.Owner.Account.Id, deletedmsgpath))
                 {
                     if (weChatMessage.Exists)
@@ -86,8 +86,9 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Loger.WriteLine("Load deleted wechat failed: " + ex, LogerLevel.Error);
             }
         }
 
@@ -150,8 +151,8 @@ namespace ZALRELIN.AppData.IOS.WeChat
                             }
                         }
                         AndroidWeChatMsgItem msgitem = new AndroidWeChatMsgItem(thread, chatmsg);
-                        // Inserted recovered messages carry no sender.
-                        msgitem.Sender = string.Empty;
+                        // Inserted recovered messages keep their sender, named from the contacts.
+                        msgitem.SenderName = GetContactAlias(chatmsg.sender, true);
                         thread.WeChatMsgItems.Insert(insertposition, msgitem);
                         thread.IsDeleted = true;
                     }

@@ -64,10 +64,10 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     foreach (DeviceBase.BaseWeChatAttachmentRecord attachmentRecord in attachmentRecords)
                     {
                         WeChatAttachment attachment = new WeChatAttachment(owner.SmsItem, attachmentRecord);
-                        // These paths are built from the root path and a domain folder, not
-                        // through GetLocalPath as the thread loader does.
-                        attachment.LocalPath = UnixPath.Combine(wechatRootPath, "AppDomain-com.tencent.xin", BackupHelper.GetBackupFileName("AppDomain-com.tencent.xin", attachmentRecord.devfilepath));
-                        attachment.Thumbpath = UnixPath.Combine(wechatRootPath, "AppDomain-com.tencent.xin", BackupHelper.GetBackupFileName("AppDomain-com.tencent.xin", attachmentRecord.devthumbpath));
+                        // These paths are found under the backup root through GetLocalPath, as the
+                        // thread loader does.
+                        attachment.LocalPath = BackupHelper.GetLocalPath(wechatRootPath, BackupHelper.GetBackupFileName("AppDomain-com.tencent.xin", attachmentRecord.devfilepath));
+                        attachment.Thumbpath = BackupHelper.GetLocalPath(wechatRootPath, BackupHelper.GetBackupFileName("AppDomain-com.tencent.xin", attachmentRecord.devthumbpath));
 
                         owner.ListAdd(attachment);
                         attachment.AcceptChanges();

@@ -39,18 +39,19 @@ namespace ZALRELIN.AppData.IOS.WeChat
         {
             bool bResult = false;
 
-            // With forceReload set, no paths are resolved and the work reports success, so the
-            // path properties keep whatever they held before.
-            if (!this.forceReload)
+            // The paths are resolved when forced or not resolved yet. Without an account or a
+            // session database in the backup the work fails.
+            if (this.forceReload || string.IsNullOrEmpty(wechatthreaddbPath))
             {
                 StepCount = 1;
-                this.ReloadDBFile();
-
-                FileInfo f = new System.IO.FileInfo(wechatthreaddbPath);
-                FileInfo fMsg = new FileInfo(wechatmsgdbpath);
-                // Success requires the session database to exist and be at least 1024 bytes. A
-                // smaller file counts as absent.
-                bResult = !((!f.Exists) || (f.Length < 1024));
+                if (this.ReloadDBFile() && !string.IsNullOrEmpty(wechatthreaddbPath))
+                {
+                    FileInfo f = new System.IO.FileInfo(wechatthreaddbPath);
+                    FileInfo fMsg = new FileInfo(wechatmsgdbpath);
+                    // Success requires the session database to exist and be at least 1024 bytes. A
+                    // smaller file counts as absent.
+                    bResult = !((!f.Exists) || (f.Length < 1024));
+                }
             }
             else
             {
@@ -73,6 +74,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             if (!string.IsNullOrEmpty(accountid))
             {
                 bResult = true;
+                wechatRootPath = owner.BackupPath;
                 // The per-account folder name is the MD5 of the id encoded as UTF-8. Every backup
                 // path below is built from it, and the owner keeps it for later tasks.
                 accountdir = HashHelper.ComputeMD5(accountid, Encoding.UTF8, false);

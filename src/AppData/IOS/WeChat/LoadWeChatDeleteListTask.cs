@@ -165,8 +165,9 @@ namespace ZALRELIN.AppData.IOS.WeChat
                         }
 
                         WeChatMsgItem item = new WeChatMsgItem(thread, record);
-                        // Messages merged into an existing thread carry an empty sender.
-                        item.Sender = string.Empty;
+                        // Messages merged into an existing thread keep their sender, named from the
+                        // contacts.
+                        item.SenderName = GetContactAlias(item.Sender, true);
 
                         thread.WeChatMsgItems.Insert(index, item);
                     }
