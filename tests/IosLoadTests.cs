@@ -92,13 +92,14 @@ namespace Security.Tests
         {
             IosBackup backup = new IosBackup();
             string dir = "Documents/" + backup.AccountDir;
-            BaseWeChatChatRecord chat = new BaseWeChatChatRecord { chatid = "wxid_new", modifytime = DateTime.Now };
+            BaseWeChatChatRecord chat = new BaseWeChatChatRecord { chatid = "wxid_new", modifytime = DateTime.Now, strres = "session/data/new/1.session" };
             chat.msglist = new List<BaseWeChatMsgRecord> { new BaseWeChatMsgRecord { msg = "Stored", modifytime = DateTime.Now, type = 1 } };
             using (WeChatMessage messages = new WeChatMessage(backup.Place(dir + "/DB/MM.sqlite", false), backup.Place(dir + "/session/session.db", false),
                 backup.Place(dir + "/DB/WCDB_Contact.sqlite", true), backup.AccountDir, false))
             {
                 Assert.Equal(1, messages.UpdateItem(new BaseWeChatMessageThreadItem<BaseWeChatChatRecord>(chat)));
                 Assert.Equal(1, messages.GetWeChatChatMsgCount("wxid_new"));
+                Assert.Equal("Stored", messages.GetItems().Single(c => c.chatid == "wxid_new").msglist.Single().msg);
             }
         }
 

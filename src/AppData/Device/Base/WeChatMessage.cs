@@ -247,10 +247,10 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     }
                     chatitem.chatidInfo = chatContact.GetContactInfo(chatitem.chatid, chatdbpath);
                     // When the contact has no avatar, the per-chat head image is looked up in the
-                    // group container under the MD5 of the contact id.
+                    // group container under the MD5 of the chat's user name, which every chat has.
                     if (chatitem.chatidInfo.ContactHeadImage == null || chatitem.chatidInfo.ContactHeadImage.Length == 0)
                     {
-                        string chatweixinidmd5 = HashHelper.ComputeMD5(chatitem.chatidInfo.WeChatId, Encoding.UTF8, false);
+                        string chatweixinidmd5 = HashHelper.ComputeMD5(chatitem.chatid, Encoding.UTF8, false);
                         //share/<账号目录>/session/headImg/<联系人md5>.pic  这个存储的是Chat记录每个联系人时的头像。都是以groups这个持久化路径储存
                         string groupheadimgkey = string.Format("share/{0}/session/headImg/{1}.pic", wechatAccountDir, chatweixinidmd5);
                         string groupheadimgfile = BackupHelper.GetBackupFileName(@"AppDomainGroup-group.com.tencent.xin", groupheadimgkey);
