@@ -40,7 +40,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             {
                 LoadDeltedChat();
             }
-           // Always reports success; failures are swallowed inside LoadDeltedChat.
+           // Always reports success; failures are logged inside LoadDeltedChat.
            return true;
         }
 
