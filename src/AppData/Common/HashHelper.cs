@@ -41,8 +41,7 @@ namespace ZALRELIN.AppData.Common
             }
             catch (Exception objException)
             {
-                // The log text names GetBackupFileName, not this method.
-                Loger.WriteLine("GetBackupFileName failed: " + objException.Message, LogerLevel.Error);
+                Loger.WriteLine("GetHashFileName failed: " + objException.Message, LogerLevel.Error);
 
                 sRet = string.Empty;
             }

@@ -37,7 +37,7 @@ namespace ZALRELIN.AppData.Serialization
             AddExistColumns(table, propInfos);
 
             // T needs a public parameterless constructor, or ctor is null and Invoke throws.
-            ConstructorInfo ctor = objType.GetConstructor(Type.EmptyTypes); ;
+            ConstructorInfo ctor = objType.GetConstructor(Type.EmptyTypes);
 
             List<T> list = new List<T>(table.Rows.Count);
 
@@ -325,11 +325,11 @@ namespace ZALRELIN.AppData.Serialization
             }
 
             // An XmlAttribute name overrides the member name as the column name.
-            XmlAttributeAttribute libAttrribute = (XmlAttributeAttribute)Attribute.GetCustomAttribute(memberInfo, typeof(XmlAttributeAttribute), true);
+            XmlAttributeAttribute xmlAttribute = (XmlAttributeAttribute)Attribute.GetCustomAttribute(memberInfo, typeof(XmlAttributeAttribute), true);
             string columnName;
-            if (libAttrribute != null && !string.IsNullOrEmpty(libAttrribute.AttributeName))
+            if (xmlAttribute != null && !string.IsNullOrEmpty(xmlAttribute.AttributeName))
             {
-                columnName = libAttrribute.AttributeName;
+                columnName = xmlAttribute.AttributeName;
             }
             else
             {
@@ -352,11 +352,11 @@ namespace ZALRELIN.AppData.Serialization
                 return;
             }
 
-            XmlAttributeAttribute libAttrribute = (XmlAttributeAttribute)Attribute.GetCustomAttribute(memberInfo, typeof(XmlAttributeAttribute), true);
+            XmlAttributeAttribute xmlAttribute = (XmlAttributeAttribute)Attribute.GetCustomAttribute(memberInfo, typeof(XmlAttributeAttribute), true);
             string columnName;
-            if (libAttrribute != null && !string.IsNullOrEmpty(libAttrribute.AttributeName))
+            if (xmlAttribute != null && !string.IsNullOrEmpty(xmlAttribute.AttributeName))
             {
-                columnName = libAttrribute.AttributeName;
+                columnName = xmlAttribute.AttributeName;
             }
             else
             {
