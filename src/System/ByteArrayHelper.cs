@@ -173,7 +173,7 @@ namespace System
 		/// </summary>
 		public static void Copy(IntPtr src, IntPtr dest, int size)
 		{
-			ZALRELIN.AppData.Common.NativeMethods.MoveMemory(dest, src, size);
+			NativeMethods.MoveMemory(dest, src, size);
 		}
 		#endregion
 	}

@@ -11,8 +11,7 @@ namespace System.Collections
 		{
 			// The copy runs under SyncRoot, so Count and contents stay consistent against writers
 			// that lock the same object.
-			object _lock = This.SyncRoot;
-			lock (_lock)
+			lock (This.SyncRoot)
 			{
 				T[] arrData = new T[This.Count];
 				This.CopyTo(arrData, 0);
@@ -63,7 +62,7 @@ namespace System.Collections
 			// Every value must be a string or null; array covariance makes storing any other type
 			// throw.
 			string[] arrData = new string[This.Count];
-			((ICollection<object>)This).CopyTo(arrData, 0);
+			This.CopyTo(arrData, 0);
 			return arrData;
 		}
 	}
