@@ -534,8 +534,7 @@ namespace ZALRELIN.AppData.Common
         public static char[] GetInvalidPathChars()
         {
             // A single NUL character.
-            char[] array = new char[1];
-            return array;
+            return new char[1];
         }
         /// <summary>
         /// 获取文件名中的无效字符。
