@@ -107,8 +107,8 @@ namespace ZALRELIN.AppData.Device
             // so Cancel does not run completion handlers on the caller's thread.
             if (taskState == AsyncTaskState.None && !synchronous)
             {
-                WaitCallback dele = Complete;
-                dele.BeginInvoke(null, null, null);
+                WaitCallback completeCallback = Complete;
+                completeCallback.BeginInvoke(null, null, null);
             }
         }
 
@@ -458,20 +458,20 @@ namespace ZALRELIN.AppData.Device
         #region Progress
         public void ReportStepProgress(int percent)
         {
-            int cc = Math.Min(100, percent);
-            int dd;
+            int stepPercent = Math.Min(100, percent);
+            int overallPercent;
             if (stepCount > 0)
             {
                 // Maps a step's percent onto overall progress. Example: 4 steps, step index 1,
                 // child at 50% gives (100+50)/4 = 37%.
-                dd = Math.Min(100, (stepIndex * 100 + cc) / stepCount);
+                overallPercent = Math.Min(100, (stepIndex * 100 + stepPercent) / stepCount);
 
             }
             else
             {
-                dd = cc;
+                overallPercent = stepPercent;
             }
-            OnProgress(dd);
+            OnProgress(overallPercent);
         }
 
         public void IncStep()

@@ -241,15 +241,15 @@ namespace ZALRELIN.AppData.Device
 
         protected void Complete(SyncCompletedEventArgs e)
         {
-            bool comleted;
+            bool wasCompleted;
             // The test-and-set under the lock lets only the first caller raise OnCompleted. The
             // event is still set on every call so late waiters wake.
             lock (invokeSyncObject)
             {
-                comleted = this.IsCompleted;
+                wasCompleted = this.IsCompleted;
                 this.isCompleted = true;
             }
-            if (!comleted)
+            if (!wasCompleted)
             {
                 OnCompleted(e);
             }

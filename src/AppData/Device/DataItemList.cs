@@ -19,7 +19,7 @@ namespace ZALRELIN.AppData.Device
 
         #region  Modifie ca用于外部使用的 === {
 
-        #region accept/rejcte changes
+        #region accept/reject changes
         public void AcceptChanges()
         {
             foreach (var item in list.ToArray())

@@ -15,18 +15,18 @@ namespace ZALRELIN.AppData.Device
 		// 是否取消执行
 		private bool cancel;
 		// 要执行的命令
-		private ICommand commmad;
+		private ICommand command;
 
 		internal CommadExecuteArgs(ICommand cmd)
 		{
 			cancel = false;
-			commmad = cmd;
+			command = cmd;
 		}
 
 		internal CommadExecuteArgs(bool cancel, ICommand cmd)
 		{
 			this.cancel = cancel;
-			commmad = cmd;
+			command = cmd;
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace ZALRELIN.AppData.Device
 		{
 			get
 			{
-				return commmad;
+				return command;
 			}
 		}
 	}
