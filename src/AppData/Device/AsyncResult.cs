@@ -49,7 +49,7 @@ namespace ZALRELIN.AppData.Device
 
         WaitHandle IAsyncResult.AsyncWaitHandle
         {
-            get { return (WaitHandle)AsyncWaitHandle; }
+            get { return AsyncWaitHandle; }
         }
 
         public EventWaitHandle AsyncWaitHandle

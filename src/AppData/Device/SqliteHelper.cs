@@ -514,20 +514,15 @@ namespace ZALRELIN.AppData.Device
         /// <returns></returns>
         public DataTable ExecuteQuery(string sql)
         {
-            SQLiteDataAdapter command = null;
+            SQLiteDataAdapter adapter = null;
             DataTable table = new DataTable();
             try
             {
-                // The command made here is never used; the adapter builds its own command from the
-                // SQL text.
-                using (SQLiteCommand cmd = (SQLiteCommand)this.connection.CreateCommand())
-                {
-                    if (this.connection.State != System.Data.ConnectionState.Open)
-                        this.connection.Open();
+                if (this.connection.State != System.Data.ConnectionState.Open)
+                    this.connection.Open();
 
-                    command = new SQLiteDataAdapter(sql, this.connection);
-                    command.Fill(table);
-                }
+                adapter = new SQLiteDataAdapter(sql, this.connection);
+                adapter.Fill(table);
             }
             catch (Exception e)
             {
@@ -537,8 +532,8 @@ namespace ZALRELIN.AppData.Device
             }
             finally
             {
-                if (command != null)
-                    command.Dispose();
+                if (adapter != null)
+                    adapter.Dispose();
             }
             return table;
         }

@@ -27,7 +27,7 @@ namespace ZALRELIN.AppData.Device
 
             if (progress == null)
             {
-                throw new ArgumentNullException("controller");
+                throw new ArgumentNullException("progress");
             }
 
             if (bufferSize <= 0)
@@ -130,15 +130,9 @@ namespace ZALRELIN.AppData.Device
         {
             byte[] buffer = new byte[bufferSize];
             int readCount;
-            long hasRead = 0;
-
-            // A stream that cannot seek has no length; the copy reads it to its end all the same.
-            long fileLength = srcStream.CanSeek ? srcStream.Length : -1;
 
             while ((readCount = srcStream.Read(buffer, 0, buffer.Length)) > 0)
             {
-                hasRead += readCount;
-
                 destStream.Write(buffer, 0, readCount);
                 destStream.Flush();
             }

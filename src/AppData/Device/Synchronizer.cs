@@ -313,7 +313,7 @@ namespace ZALRELIN.AppData.Device
 					while (workItemQueue.Count > 0)
 					{
 						object one = workItemQueue.Dequeue();
-						if (one != (object)task)
+						if (one != task)
 						{
 							tempQueue.Enqueue(one);
 						}
