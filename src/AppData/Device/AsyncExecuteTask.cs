@@ -219,7 +219,7 @@ namespace ZALRELIN.AppData.Device
 
 		public bool WaitDone()
 		{
-			return WaitDone(-1);
+			return WaitDone(Timeout.Infinite);
 		}
 
 		/// <summary>
@@ -596,7 +596,7 @@ namespace ZALRELIN.AppData.Device
 
 		public virtual bool WaitDone()
 		{
-			return WaitDone(-1);
+			return WaitDone(Timeout.Infinite);
 		}
 
 		public virtual bool WaitDone(int millisecondsTimeout)

@@ -125,7 +125,7 @@ namespace ZALRELIN.AppData.Device
 
         public bool WaitTaskDone(IAsyncTask task, IAsyncTask[] childrens)
         {
-            return WaitTaskDone(task, childrens, -1);
+            return WaitTaskDone(task, childrens, Timeout.Infinite);
         }
 
         public bool WaitTaskDone(IAsyncTask task, IAsyncTask[] childrens, int millisecondsTimeout)
@@ -180,12 +180,12 @@ namespace ZALRELIN.AppData.Device
 
         public bool WaitTaskDone(IAsyncTask task)
         {
-            return this.WaitTaskDone(task, -1);
+            return this.WaitTaskDone(task, Timeout.Infinite);
         }
 
         public bool WaitAll(params IAsyncTask[] tasks)
         {
-            return WaitAll(tasks, -1);
+            return WaitAll(tasks, Timeout.Infinite);
         }
 
         public bool WaitAll(IAsyncTask[] tasks, int millisecondsTimeout)
@@ -217,7 +217,7 @@ namespace ZALRELIN.AppData.Device
 
         public IAsyncTask WaitAny(params IAsyncTask[] tasks)
         {
-            return WaitAny(tasks, -1);
+            return WaitAny(tasks, Timeout.Infinite);
         }
 
         public IAsyncTask WaitAny(IAsyncTask[] tasks, int millisecondsTimeout)
@@ -238,8 +238,8 @@ namespace ZALRELIN.AppData.Device
                     index++;
                 }
                 num = WaitHandle.WaitAny(array, millisecondsTimeout, true);
-                // 0x102 is WaitHandle.WaitTimeout. Any index outside the array counts as no task.
-                if ((num >= 0) && (num < tasks.Length) && (num != 0x102))
+                // Any index outside the array counts as no task.
+                if ((num >= 0) && (num < tasks.Length) && (num != WaitHandle.WaitTimeout))
                 {
                     return tasks[num];
                 }

@@ -101,7 +101,7 @@ namespace ZALRELIN.AppData.Device
 
         public bool WaitDone()
         {
-            return WaitDone(-1);
+            return WaitDone(Timeout.Infinite);
         }
 
         public virtual bool WaitDone(int millisecondsTimeout)

@@ -1,3 +1,5 @@
+using System.Threading;
+
 namespace ZALRELIN.AppData.Device
 {
     /// <summary>
@@ -95,7 +97,7 @@ namespace ZALRELIN.AppData.Device
                     this.DoComplete(result);
                 }
 
-                else if (millisecondsTimeout == -1)
+                else if (millisecondsTimeout == Timeout.Infinite)
                 {
                     this.DoComplete(false);
                 }
