@@ -116,12 +116,12 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 try
                 {
-                    BaseWeChatMsgRecord msgrecod = new BaseWeChatMsgRecord();
+                    BaseWeChatMsgRecord msgrecord = new BaseWeChatMsgRecord();
                     // The index stores timestamps in milliseconds; this turns them into seconds.
                     // For example, 1500000000123 becomes 1500000000.
                     msginfo.createtime =(long) msginfo.createtime / 1000;
-                    msginfo.Fill(msgrecod, chatusrname, account, msginfo.talker);
-                    list.Add(msgrecod);
+                    msginfo.Fill(msgrecord, chatusrname, account, msginfo.talker);
+                    list.Add(msgrecord);
                 }
                 catch (Exception ee)
                 {
@@ -153,14 +153,14 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 try
                 {
-                    BaseWeChatMsgRecord msgrecod = new BaseWeChatMsgRecord();
-                    msgrecod.msg = msginfo.msg;
+                    BaseWeChatMsgRecord msgrecord = new BaseWeChatMsgRecord();
+                    msgrecord.msg = msginfo.msg;
                     // No talker is known for these orphan rows, so the sender gets a fixed
                     // placeholder and the type is set to plain text.
-                    msgrecod.sender = "unknow";
-                    msgrecod.isdeleted = true;
-                    msgrecod.msgType = WeChatAttachmentType.Normal;
-                    list.Add(msgrecod);
+                    msgrecord.sender = "unknow";
+                    msgrecord.isdeleted = true;
+                    msgrecord.msgType = WeChatAttachmentType.Normal;
+                    list.Add(msgrecord);
                 }
                 catch (Exception ee)
                 {
@@ -171,7 +171,7 @@ namespace ZALRELIN.AppData.Device.Base
         }
 
 
-        private bool IsExsitChat(string chatusrname)
+        private bool IsExistChat(string chatusrname)
         {
             // Chat tables are named "Chat_" plus the MD5 of the chat user name.
             var tbname = string.Format("Chat_{0}", HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false));
@@ -206,16 +206,16 @@ namespace ZALRELIN.AppData.Device.Base
             }
 
             //add Unknow chat
-            var unknowList = GetWechatMsgItemsWithOutThread();
+            var unknownList = GetWechatMsgItemsWithOutThread();
             // Orphan deleted messages are gathered under one synthetic chat with id "Unknow". It
             // is only added when at least one such message exists.
-            if (unknowList.Count > 0)
+            if (unknownList.Count > 0)
             {
                 BaseWeChatChatRecord item = new BaseWeChatChatRecord();
                 item.chatid = "Unknow";
                 item.chattype = WeChatThreadType.Normal;
                 items.Add(item);
-                item.msglist = unknowList;
+                item.msglist = unknownList;
             }
 
 

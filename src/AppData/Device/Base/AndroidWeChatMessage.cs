@@ -114,9 +114,9 @@ namespace ZALRELIN.AppData.Device.Base
                     // createTime is in milliseconds; dividing by 1000 gives seconds. For example,
                     // 1600000000500 becomes 1600000000.
                     msginfo.createtime = msginfo.createtime / 1000;
-                    BaseWeChatMsgRecord msgrecod = new BaseWeChatMsgRecord();
-                    msginfo.FillAndroid(msgrecod, chatusrname);
-                    list.Add(msgrecod);
+                    BaseWeChatMsgRecord msgrecord = new BaseWeChatMsgRecord();
+                    msginfo.FillAndroid(msgrecord, chatusrname);
+                    list.Add(msgrecord);
                 }
                 catch (Exception ee)
                 {
@@ -134,7 +134,7 @@ namespace ZALRELIN.AppData.Device.Base
         }
 
 
-        private bool IsExsitChat(string chatusrname)
+        private bool IsExistChat(string chatusrname)
         {
             return true;
         }

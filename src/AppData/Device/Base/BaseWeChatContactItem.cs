@@ -27,7 +27,7 @@ namespace ZALRELIN.AppData.Device.Base
 
         #endregion
 
-        #region For Seriliaze
+        #region For Serialize
 
         public string WeChatAccount
         {

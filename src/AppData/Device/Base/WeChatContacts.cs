@@ -18,7 +18,7 @@ namespace ZALRELIN.AppData.Device.Base
     /// </summary>
     public class WeChatContacts : IWeChatContacts
     {
-        #region Fields declartions
+        #region Fields declarations
         private string selectContactInfoFromId = "select distinct userName as username, type, certificationFlag as flag, imgStatus as imgstatus, encodeUserName as encodename, dbContactlocal as localcontact, dbContactOther as othercontact, dbContactRemark as remarkcontact, dbContactHeadImage as headimage, dbContactProfile as profile, dbContactSocial as social, dbContactChatRoom as chatroom, dbContactBrand as brand  from Friend where userName = @chatid";
         /// <summary>
         /// Only rows with type of 2 or more, apart from type 4, count as contacts.
@@ -60,7 +60,7 @@ namespace ZALRELIN.AppData.Device.Base
      
         #endregion
 
-        #region IWeixinContacts declartions
+        #region IWeixinContacts declarations
 
         public void Commit()
         {
@@ -287,7 +287,7 @@ namespace ZALRELIN.AppData.Device.Base
         /// known, and their payload is skipped. Any other byte gives Unknown, which stops both
         /// parsers.
         /// </summary>
-        private AccountType GetFiledType(byte flag)
+        private AccountType GetFieldType(byte flag)
         {
             AccountType type;
             switch (flag)
@@ -342,7 +342,7 @@ namespace ZALRELIN.AppData.Device.Base
         /// decodes them in reverse order. It reads past the end of the array if no such byte is
         /// present.
         /// </summary>
-        private int GetFiledLength(byte[] bydata, int offset)
+        private int GetFieldLength(byte[] bydata, int offset)
         {
             List<byte> list = new List<byte>();
             while (true)
@@ -432,7 +432,7 @@ namespace ZALRELIN.AppData.Device.Base
                     {
                         FriendAccount account = new FriendAccount();
                         byte flag = byRemark[offset];
-                        account.type = this.GetFiledType(flag);
+                        account.type = this.GetFieldType(flag);
                         if (account.type == AccountType.Unknown)
                         {
                             // An unrecognised tag ends the parse. Fields decoded before it are
@@ -516,11 +516,11 @@ namespace ZALRELIN.AppData.Device.Base
                 if (bydata != null && bydata.Length > 0)
                 {
                     int metalen = 0;
-                    AccountType type = GetFiledType(bydata[offset]);
+                    AccountType type = GetFieldType(bydata[offset]);
                     while (offset < bydata.Length && type != AccountType.Unknown)
                     {
                         offset++;
-                        metalen = GetFiledLength(bydata, offset);
+                        metalen = GetFieldLength(bydata, offset);
                         if (metalen >= 0x80)
                         {
                             offset += 2;
@@ -550,7 +550,7 @@ namespace ZALRELIN.AppData.Device.Base
                         // This reads the next tag without a bounds check. When the last field ends
                         // exactly at the end of the data, the read throws, the exception is
                         // logged, and the fields already parsed are kept.
-                        type = GetFiledType(bydata[offset]);
+                        type = GetFieldType(bydata[offset]);
                     }
                 }
             }

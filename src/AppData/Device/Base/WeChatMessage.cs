@@ -128,13 +128,13 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
             // marks the message as a group notice.
             if (chatusrname.EndsWith("@chatroom"))
             {
-                string chatusenmd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
-                string annowntalbename = string.Format("ChatExt2_{0}", chatusenmd5);
-                if (msghelper.TableExists(annowntalbename))
+                string chatusrnamemd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
+                string announcementtablename = string.Format("ChatExt2_{0}", chatusrnamemd5);
+                if (msghelper.TableExists(announcementtablename))
                 {
-                    string sql = string.Format("select MsgSource from {0} where MesLocalID = {1}", annowntalbename, localid);
-                    string soucstr = msghelper.ExecuteGetField(sql);
-                    if (!string.IsNullOrEmpty(soucstr) && soucstr.ToLower().Contains("announcement"))
+                    string sql = string.Format("select MsgSource from {0} where MesLocalID = {1}", announcementtablename, localid);
+                    string sourcestr = msghelper.ExecuteGetField(sql);
+                    if (!string.IsNullOrEmpty(sourcestr) && sourcestr.ToLower().Contains("announcement"))
                     {
                         result = true;
                     }
@@ -147,10 +147,10 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
 
         private List<BaseWeChatMsgRecord> GetWeChatMsgItems(string chatusrname)
         {
-            string chatusenmd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
-            string talbename = string.Format("Chat_{0}", chatusenmd5);
+            string chatusrnamemd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
+            string tablename = string.Format("Chat_{0}", chatusrnamemd5);
 
-            string sql = @"select TableVer as tableid, MesLocalID as localid, MesSvrID as serverid, CreateTime as createtime, Message as msg, Status as status, ImgStatus as imgstatus, Type as type, Des as des  from " + talbename + "  order by createtime";
+            string sql = @"select TableVer as tableid, MesLocalID as localid, MesSvrID as serverid, CreateTime as createtime, Message as msg, Status as status, ImgStatus as imgstatus, Type as type, Des as des  from " + tablename + "  order by createtime";
             List<MsgInfo> msglist = msghelper.ExecuteDataList<MsgInfo>(sql);
             List<BaseWeChatMsgRecord> chatmsglist = new List<BaseWeChatMsgRecord>();
             foreach (MsgInfo info in msglist)
@@ -205,10 +205,10 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
             return chatmsglist;
         }
 
-        private bool IsExsitChat(string chatusrname)
+        private bool IsExistChat(string chatusrname)
         {
-            string chatusenmd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
-            string chattablename = string.Format("Chat_{0}", chatusenmd5);
+            string chatusrnamemd5 = HashHelper.ComputeMD5(chatusrname, Encoding.UTF8, false);
+            string chattablename = string.Format("Chat_{0}", chatusrnamemd5);
             return msghelper.TableExists(chattablename);
         }
 
@@ -228,7 +228,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     continue;
                 // Sessions with no message table are skipped, so the list only holds chats that
                 // have stored messages.
-                if (!IsExsitChat(_info.username))
+                if (!IsExistChat(_info.username))
                     continue;
                 try
                 {
@@ -313,13 +313,13 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
             int num = 0;
             if (item != null)
             {
-                string chatusenmd5 = HashHelper.ComputeMD5(item.Record.chatid, Encoding.UTF8, false);
-                string talbename = string.Format("Chat_{0}", chatusenmd5);
+                string chatusrnamemd5 = HashHelper.ComputeMD5(item.Record.chatid, Encoding.UTF8, false);
+                string tablename = string.Format("Chat_{0}", chatusrnamemd5);
                 string sqlexists = @"select count(*) from sqlite_master where type = 'table' and name = @tablename";
-                int msgtalbeexsists = msghelper.ExecuteIntScalar(sqlexists, new SQLiteParameter("@tablename", talbename));
+                int msgtableexists = msghelper.ExecuteIntScalar(sqlexists, new SQLiteParameter("@tablename", tablename));
                 // A session row is added only when the message table is missing, so the two stay
                 // paired. Existing chats are appended to without touching SessionAbstract.
-                if (msgtalbeexsists <= 0)
+                if (msgtableexists <= 0)
                 {
                     string createsql = @"insert into SessionAbstract(UsrName,CreateTime, unreadcount, ConIntRes1, ConIntRes2, ConStrRes1, ConStrRes2) values(@usrname, @createtime, @unreadcount, 0, 0, @strres, @byres)";
                     chathelper.ExecuteNonQuery(createsql,
@@ -328,22 +328,22 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                                         new SQLiteParameter("@unreadcount", item.Record.unreadcount),
                                          new SQLiteParameter("@strres", item.Record.strres),
                                           new SQLiteParameter("@byres", item.Record.byres));
-                    string sql = string.Format(CreateChatMsgTable, talbename);
+                    string sql = string.Format(CreateChatMsgTable, tablename);
                     msghelper.ExecuteNonQuery(sql);
                     // CREATE TABLE affects no rows, so success is whether the table now exists.
-                    num = msghelper.TableExists(talbename) ? 1 : 0;
+                    num = msghelper.TableExists(tablename) ? 1 : 0;
                 }
                 else
                 {
                     // The table count is reused as the success flag for the existing table, so
                     // messages get inserted when it is 1.
-                    num = msgtalbeexsists;
+                    num = msgtableexists;
                 }
                 // Inserts are gated on num being positive, that is on the message table existing.
                 if (num > 0)
                 {
                     #region insert messages
-                    string sql = string.Format(InsertChatMsg, talbename);
+                    string sql = string.Format(InsertChatMsg, tablename);
                     foreach (BaseWeChatMsgRecord _item in item.Record.msglist)
                     {
                         //群聊中不是自己发送的消息，发送人的wxid会以 sender: 的形式添加在message前
