@@ -261,8 +261,8 @@ namespace ZALRELIN.AppData.Device.Base
         }
         private List<FtsSession> GetFtsSessions()
         {
-            string result = "select usernameid, UsrName as chatid, isDelete from fts_username_id";
-            return helper.ExecuteDataList<FtsSession>(result);
+            string sql = "select usernameid, UsrName as chatid, isDelete from fts_username_id";
+            return helper.ExecuteDataList<FtsSession>(sql);
         }
 
         public bool Exists

@@ -132,17 +132,17 @@ namespace ZALRELIN.AppData.Device.Base
             {
                 foreach (int id in deletedusernameidlist)
                 {
-                    long timeid = 0;
+                    long lmodifytime = 0;
                     List<FtsMsg> deletemsglist = GetDeletedMsgItems(id, messagetableslist.ToArray());
                     if (deletemsglist != null && deletemsglist.Count > 0)
                     {
-                        List<BaseWeChatMsgRecord> msglist = ConvertToWeChatMsg(deletemsglist, out timeid);
+                        List<BaseWeChatMsgRecord> msglist = ConvertToWeChatMsg(deletemsglist, out lmodifytime);
                         if (msglist != null && msglist.Count > 0)
                         {
                             msgtotalcount += msglist.Count;
                             // The chat takes its id and deleted flag from the first message and
                             // its time from the newest message.
-                            BaseWeChatChatRecord wechatchat = ConvertToWeChatChat(msglist[0].chatid, timeid, msglist[0].isdeleted);
+                            BaseWeChatChatRecord wechatchat = ConvertToWeChatChat(msglist[0].chatid, lmodifytime, msglist[0].isdeleted);
                             wechatchat.msglist = msglist;
                             msgThreadlist.Add(wechatchat);
                         }

@@ -64,8 +64,8 @@ namespace ZALRELIN.AppData.Device.Base
             // The table name comes from the MD5 of the chat id in UTF-8, in the case ComputeMD5
             // produces with its last argument false. Every lookup must hash the same way to hit
             // the same table.
-            string cmdText = string.Format("Chat_{0}", HashHelper.ComputeMD5(chatid, Encoding.UTF8, false));
-            string sql = "select MAX(MesLocalID) from " + cmdText;
+            string tablename = string.Format("Chat_{0}", HashHelper.ComputeMD5(chatid, Encoding.UTF8, false));
+            string sql = "select MAX(MesLocalID) from " + tablename;
             return msghelper.ExecuteIntScalar(sql);
         }
 
@@ -100,12 +100,12 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
             // excluded here.
             if (wechatid.StartsWith("gh_"))
                 return 0;
-            string cmdText = string.Format("Chat_{0}", HashHelper.ComputeMD5(wechatid, Encoding.UTF8, false));
-            if (msghelper.TableExists(cmdText))
+            string tablename = string.Format("Chat_{0}", HashHelper.ComputeMD5(wechatid, Encoding.UTF8, false));
+            if (msghelper.TableExists(tablename))
             {
                 try
                 {
-                    string sql = "select count(*) from " + cmdText;
+                    string sql = "select count(*) from " + tablename;
                     // A missing table, or a failing query that is logged, yields 0 instead of an
                     // exception.
                     int cnt = (int)msghelper.ExecuteIntScalar(sql);
@@ -113,7 +113,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine(string.Format("GetWeChatChatMsgCount {0} failed: {1}", cmdText, ex), LogerLevel.Error);
+                    Loger.WriteLine(string.Format("GetWeChatChatMsgCount {0} failed: {1}", tablename, ex), LogerLevel.Error);
                     return 0;
                 }
 
@@ -358,7 +358,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                                 msg = _item.sender + ":" + _item.msg;
                             }
                         }
-                        SQLiteParameter[] config = new SQLiteParameter[]
+                        SQLiteParameter[] parameters = new SQLiteParameter[]
                     {
                     new SQLiteParameter("@tablever", _item.tableid),
                     new SQLiteParameter("@svrid", _item.serverid),
@@ -369,7 +369,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     new SQLiteParameter("@type", _item.type),
                     new SQLiteParameter("@des", _item.des)
                     };
-                        msghelper.ExecuteNonQuery(sql, config);
+                        msghelper.ExecuteNonQuery(sql, parameters);
                     }
                     #endregion
                 }
