@@ -119,7 +119,7 @@ namespace ZALRELIN.AppData.Device.Base
                     BaseWeChatMsgRecord msgrecord = new BaseWeChatMsgRecord();
                     // The index stores timestamps in milliseconds; this turns them into seconds.
                     // For example, 1500000000123 becomes 1500000000.
-                    msginfo.createtime =(long) msginfo.createtime / 1000;
+                    msginfo.createtime = msginfo.createtime / 1000;
                     msginfo.Fill(msgrecord, chatusrname, account, msginfo.talker);
                     list.Add(msgrecord);
                 }
@@ -147,7 +147,7 @@ namespace ZALRELIN.AppData.Device.Base
             var sql = $"select c0 as msg from {msgDbContent} where " +
                 $" not exists (select {msgDb}.[docid] from {msgDb} where {msgDb}.[docid]={msgDbContent}.[id])" +
                 $" and {msgDbContent}.isdelete=1 and {msgDbContent}.c0 !=''";
-            var items = msghelper.ExecuteDataList<MsgInfo>(string.Format(sql));
+            var items = msghelper.ExecuteDataList<MsgInfo>(sql);
             var list = new List<BaseWeChatMsgRecord>();
             foreach (var msginfo in items)
             {

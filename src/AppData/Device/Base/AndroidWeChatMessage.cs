@@ -43,12 +43,12 @@ namespace ZALRELIN.AppData.Device.Base
         public int GetMaxLocalId(string chatid)
         {
             // The maximum is taken over the whole message table, not per chat.
-            string sql = String.Format("select MAX(msgId) from message");
+            string sql = "select MAX(msgId) from message";
             return msghelper.ExecuteIntScalar(sql);
         }
         public int GetWeChatMsgTotalCount()
         {
-            string sql = String.Format("select count(*) from message");
+            string sql = "select count(*) from message";
             return msghelper.ExecuteIntScalar(sql);
         }
 

@@ -393,17 +393,17 @@ namespace ZALRELIN.AppData.Device.Base
                         // Three or more bytes are used for longer lengths. The first two bytes are
                         // combined into an intermediate value, which is then combined with the
                         // remaining bytes read as an unsigned integer.
-                        int mod = GetReadLength((int)bylen[0], (int)bylen[1]);
+                        int mod = GetReadLength(bylen[0], bylen[1]);
                         ret = GetReadLength(mod, adddata);
                     }
                     else if (bylen.Length > 1)
                     {
-                        ret = GetReadLength((int)bylen[0], (int)bylen[1]);
+                        ret = GetReadLength(bylen[0], bylen[1]);
                     }
                     else
                     {
                         // A single byte below 0x80 is the length itself.
-                        ret = ((int)(bylen[0]));
+                        ret = bylen[0];
                     }
                 }
             }
@@ -541,7 +541,7 @@ namespace ZALRELIN.AppData.Device.Base
                                 account.type = type;
                                 if (string.IsNullOrEmpty(account.value) && account.type == 0)
                                 {
-                                    account.value = account.value = username;
+                                    account.value = username;
                                 }
                                 acclist.Add(account);
                             }

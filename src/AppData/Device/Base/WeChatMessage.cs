@@ -108,8 +108,7 @@ and UsrName != 'newsapp' and UsrName not like 'gh\_%' escape '\'";
                     string sql = "select count(*) from " + tablename;
                     // A missing table, or a failing query that is logged, yields 0 instead of an
                     // exception.
-                    int cnt = (int)msghelper.ExecuteIntScalar(sql);
-                    return cnt;
+                    return msghelper.ExecuteIntScalar(sql);
                 }
                 catch (Exception ex)
                 {
