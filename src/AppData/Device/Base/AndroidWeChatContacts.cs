@@ -100,9 +100,7 @@ namespace ZALRELIN.AppData.Device.Base
                          uinfo.username.Equals("linkedinplugin", StringComparison.InvariantCultureIgnoreCase) ||
                          uinfo.username.Equals("notifymessage", StringComparison.InvariantCultureIgnoreCase) ||
                          uinfo.username.Equals("appbrandcustomerservicemsg", StringComparison.InvariantCultureIgnoreCase) ||
-                         uinfo.username.Equals("fmessage", StringComparison.InvariantCultureIgnoreCase) || // fmessage
-                         uinfo.username.Equals("linkedinplugin", StringComparison.InvariantCultureIgnoreCase) ||
-                         uinfo.username.Equals("linkedinplugin", StringComparison.InvariantCultureIgnoreCase))
+                         uinfo.username.Equals("fmessage", StringComparison.InvariantCultureIgnoreCase)) // fmessage
                 {
                     record.type = WechatContactType.Public;
                 }
