@@ -278,16 +278,16 @@ namespace ZALRELIN.AppData.Device.IOS
     /// </summary>
     internal class AndroidWeChatAttachmentList : DataItemList<AndroidWeChatAttachment, IWeChatAttachment>, IWeChatAttachmentList
     {
-        private AndroidWeChatMsgItem smsItem;
+        private AndroidWeChatMsgItem msgItem;
         
         private SyncState syncState;
 
         /// <summary>
         /// Every attachment added through this list is bound to this message item.
         /// </summary>
-        public AndroidWeChatAttachmentList(AndroidWeChatMsgItem smsItem)
+        public AndroidWeChatAttachmentList(AndroidWeChatMsgItem msgItem)
         {
-            this.smsItem = smsItem;
+            this.msgItem = msgItem;
         }
 
         #region IWeChatAttachmentList 成员
@@ -307,7 +307,7 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         public AndroidWeChatAttachment Add(string filePath, string thumbpath, WeChatAttachmentType msgType)
         {
-            AndroidWeChatAttachment attachment = new AndroidWeChatAttachment(smsItem, filePath, thumbpath, msgType);
+            AndroidWeChatAttachment attachment = new AndroidWeChatAttachment(msgItem, filePath, thumbpath, msgType);
 
             Add(attachment);
 
@@ -366,9 +366,9 @@ namespace ZALRELIN.AppData.Device.IOS
 
         #region properties
 
-        public AndroidWeChatMsgItem SmsItem
+        public AndroidWeChatMsgItem MsgItem
         {
-            get { return this.smsItem; }
+            get { return this.msgItem; }
         }
 
         public SyncState SyncState

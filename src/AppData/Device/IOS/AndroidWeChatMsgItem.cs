@@ -57,17 +57,17 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         public void Assign(object source)
         {
-            IWeChatMsgItem smsitem = source as IWeChatMsgItem;
-            if (smsitem != null)
+            IWeChatMsgItem msgitem = source as IWeChatMsgItem;
+            if (msgitem != null)
             {
-                ChatId = smsitem.ChatId;
-                TableId = smsitem.TableId;
-                LocalId = smsitem.LocalId;
-                ServerId = smsitem.ServerId;
-                MsgTime = smsitem.MsgTime;
-                Status = smsitem.Status;
-                Des = smsitem.Des;
-                Sender = smsitem.Sender;
+                ChatId = msgitem.ChatId;
+                TableId = msgitem.TableId;
+                LocalId = msgitem.LocalId;
+                ServerId = msgitem.ServerId;
+                MsgTime = msgitem.MsgTime;
+                Status = msgitem.Status;
+                Des = msgitem.Des;
+                Sender = msgitem.Sender;
             }
         }
 

@@ -11,7 +11,7 @@ namespace ZALRELIN.AppData.Device.IOS
     /// </summary>
     internal class AndroidWeChatMsgItemList : DataItemList<AndroidWeChatMsgItem, IWeChatMsgItem>, IWeChatMsgItemList
     {
-        private AndroidWeChatManager  smsManager;
+        private AndroidWeChatManager  wechatManager;
         private AndroidWeChatThread owner;
         private SyncState syncState;
         int autoId;
@@ -24,15 +24,15 @@ namespace ZALRELIN.AppData.Device.IOS
         internal AndroidWeChatMsgItemList(AndroidWeChatThread thread)
         {
             owner = thread;
-            smsManager = thread.Owner;
+            wechatManager = thread.Owner;
             isLoadAll = false;
             // Kept together with the manager taken from the thread, so both stay in sync.
             owner = thread;
         }
 
-        internal AndroidWeChatMsgItemList(AndroidWeChatManager smsManager)
+        internal AndroidWeChatMsgItemList(AndroidWeChatManager wechatManager)
         {
-            this.smsManager = smsManager;
+            this.wechatManager = wechatManager;
             // No owner thread is set here, so Add, which asks the owner for a new local id, needs
             // the thread constructor.
             isLoadAll = true;

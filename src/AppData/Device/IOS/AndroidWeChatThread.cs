@@ -21,7 +21,7 @@ namespace ZALRELIN.AppData.Device.IOS
             this.owner = owner;
             items = new AndroidWeChatMsgItemList(this);
             // Any add, update or delete on the message list marks this thread as modified.
-            items.ItemChanged += OnSmsItemChanged;
+            items.ItemChanged += OnMsgItemChanged;
         }
 
         internal AndroidWeChatThread(AndroidWeChatManager owner, BaseWeChatChatRecord record)
@@ -29,7 +29,7 @@ namespace ZALRELIN.AppData.Device.IOS
         {
             this.owner = owner;
             items = new AndroidWeChatMsgItemList(this);
-            items.ItemChanged += OnSmsItemChanged;
+            items.ItemChanged += OnMsgItemChanged;
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace ZALRELIN.AppData.Device.IOS
             }
         }
 
-        private void OnSmsItemChanged(object sender, DataItemChangeEventArgs e)
+        private void OnMsgItemChanged(object sender, DataItemChangeEventArgs e)
         {
             switch (e.Action)
             {

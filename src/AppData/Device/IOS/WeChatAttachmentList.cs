@@ -15,15 +15,15 @@ namespace ZALRELIN.AppData.Device.IOS
         /// <summary>
         /// Message this list belongs to; every attachment created by Add is bound to it.
         /// </summary>
-        private WeChatMsgItem smsItem;
+        private WeChatMsgItem msgItem;
         private SyncState syncState;
 
         /// <summary>
         /// The owning message is fixed here and shared by all attachments added later.
         /// </summary>
-        public WeChatAttachmentList(WeChatMsgItem smsItem)
+        public WeChatAttachmentList(WeChatMsgItem msgItem)
         {
-            this.smsItem = smsItem;
+            this.msgItem = msgItem;
         }
 
         IWeChatAttachment IWeChatAttachmentList.Add(string filePath, string thumbpath, WeChatAttachmentType msgType)
@@ -41,13 +41,13 @@ namespace ZALRELIN.AppData.Device.IOS
         public WeChatAttachment Add(string filePath, string thumbpath, WeChatAttachmentType msgType)
         {
             // The attachment is tied to the owning message, not to the caller.
-            WeChatAttachment attachment = new WeChatAttachment(smsItem, filePath, thumbpath, msgType);
+            WeChatAttachment attachment = new WeChatAttachment(msgItem, filePath, thumbpath, msgType);
             Add(attachment);
             return attachment;
         }
 
         /// <summary>
-        /// Asynchronouslly load this sms attachment list.
+        /// Asynchronously load this attachment list.
         /// </summary>
         /// <param name="callback"></param>
         /// <param name="userState"></param>
@@ -96,11 +96,11 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
         /// <summary>
-        /// Gets the sms item linked to this attachment list.
+        /// Gets the message item linked to this attachment list.
         /// </summary>
-        public WeChatMsgItem SmsItem
+        public WeChatMsgItem MsgItem
         {
-            get { return smsItem; }
+            get { return msgItem; }
         }
 
         /// <summary>

@@ -422,7 +422,7 @@ namespace ZALRELIN.AppData.Device.IOS
 		{
 			this.owner = owner;
 			items = new WeChatMsgItemList(this);
-			items.ItemChanged += new DataItemChangeEventHandler(OnSmsItemChanged);
+			items.ItemChanged += new DataItemChangeEventHandler(OnMsgItemChanged);
 		}
 
 		internal WeChatThread(WeChatManager owner, ZALRELIN.AppData.Device.Base.BaseWeChatChatRecord record)
@@ -430,7 +430,7 @@ namespace ZALRELIN.AppData.Device.IOS
 		{
 			this.owner = owner;
 			items = new WeChatMsgItemList(this);
-			items.ItemChanged += new DataItemChangeEventHandler(OnSmsItemChanged);
+			items.ItemChanged += new DataItemChangeEventHandler(OnMsgItemChanged);
 		}
 
 		//本地修改类型相关方法
@@ -471,7 +471,7 @@ namespace ZALRELIN.AppData.Device.IOS
 		}
 
 
-		private void OnSmsItemChanged(object sender, DataItemChangeEventArgs e)
+		private void OnMsgItemChanged(object sender, DataItemChangeEventArgs e)
 		{
 			switch (e.Action)
 			{
@@ -559,7 +559,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
 	internal class WeChatMsgItemList : DataItemList<WeChatMsgItem, IWeChatMsgItem>, IWeChatMsgItemList
 	{
-		WeChatManager smsManager;
+		WeChatManager wechatManager;
 
 		WeChatThread owner;
 
@@ -569,14 +569,14 @@ namespace ZALRELIN.AppData.Device.IOS
 			// messages. The manager-only constructor sets no owning thread and marks the list to
 			// load all messages.
 			owner = thread;
-			smsManager = thread.Owner;
+			wechatManager = thread.Owner;
 			isLoadAll = false;
 			owner = thread;
 		}
 
-		internal WeChatMsgItemList(WeChatManager smsManager)
+		internal WeChatMsgItemList(WeChatManager wechatManager)
 		{
-			this.smsManager = smsManager;
+			this.wechatManager = wechatManager;
 			isLoadAll = true;
 		}
 

@@ -27,7 +27,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
           
             bool bResult = false;
             // The manager is reached through message, thread and owner, so all three must be set.
-            WeChatManager iosmanager = this.owner.SmsItem.Thread.Owner;
+            WeChatManager iosmanager = this.owner.MsgItem.Thread.Owner;
             if (this.owner.SyncState == SyncState.Loaded) { return true; }
 
             this.owner.ListClear();
@@ -63,7 +63,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     IList<DeviceBase.BaseWeChatAttachmentRecord> attachmentRecords = iwechat.GetAttachments();
                     foreach (DeviceBase.BaseWeChatAttachmentRecord attachmentRecord in attachmentRecords)
                     {
-                        WeChatAttachment attachment = new WeChatAttachment(owner.SmsItem, attachmentRecord);
+                        WeChatAttachment attachment = new WeChatAttachment(owner.MsgItem, attachmentRecord);
                         // These paths are found under the backup root through GetLocalPath, as the
                         // thread loader does.
                         attachment.LocalPath = BackupHelper.GetLocalPath(wechatRootPath, BackupHelper.GetBackupFileName("AppDomain-com.tencent.xin", attachmentRecord.devfilepath));
