@@ -473,8 +473,8 @@ namespace ZALRELIN.AppData.Device
     }
     public interface IWeChatMsgItemList : ICollection, IEnumerable, IDataItemList, IEnumerable<IWeChatMsgItem>
     {
-        IWeChatMsgItem Add(string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des, string sender);
-        IWeChatMsgItem Find(long servierid);
+        IWeChatMsgItem Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des, string sender);
+        IWeChatMsgItem Find(long serverid);
         new void Clear();
         bool Remove(IWeChatMsgItem value);
         void RemoveAt(int index);

@@ -36,13 +36,13 @@ namespace ZALRELIN.AppData.Device.IOS
         /// <summary>
         /// Fills the record from the arguments.
         /// </summary>
-        internal AndroidWeChatMsgItem(AndroidWeChatThread thread, string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des, string sender)
+        internal AndroidWeChatMsgItem(AndroidWeChatThread thread, string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des, string sender)
             : this(thread)
         {
             ChatId = chatid;
             TableId = tableid;
             LocalId = localid;
-            ServerId = servierid;
+            ServerId = serverid;
             MsgTime = modifytime;
             Msg = msg;
             Status = status;

@@ -43,19 +43,19 @@ namespace ZALRELIN.AppData.Device.IOS
             return null;
         }
 
-        IWeChatMsgItem IWeChatMsgItemList.Find(long servierid)
+        IWeChatMsgItem IWeChatMsgItemList.Find(long serverid)
         {
-            return Find(servierid);
+            return Find(serverid);
         }
 
         /// <summary>
         /// Linear search returning the first message with the given server id, or null.
         /// </summary>
-        public AndroidWeChatMsgItem Find(long servierid)
+        public AndroidWeChatMsgItem Find(long serverid)
         {
             foreach (AndroidWeChatMsgItem item in this)
             {
-                if (item.ServerId == servierid)
+                if (item.ServerId == serverid)
                 {
                     return item;
                 }
@@ -101,10 +101,10 @@ namespace ZALRELIN.AppData.Device.IOS
         /// The local id comes from the owner thread's counter and the localid argument is not used,
         /// so ids keep rising within a thread.
         /// </summary>
-        public AndroidWeChatMsgItem Add(string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des, string sender)
+        public AndroidWeChatMsgItem Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des, string sender)
         {
             // Message text and type are not passed on to the new item.
-            AndroidWeChatMsgItem item = new AndroidWeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), servierid, modifytime, msg, status, type, des, sender);
+            AndroidWeChatMsgItem item = new AndroidWeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), serverid, modifytime, msg, status, type, des, sender);
             // Pre-increment; the first message gets autoid 1.
             item.autoid = ++autoId;
             Add(item);
@@ -112,9 +112,9 @@ namespace ZALRELIN.AppData.Device.IOS
         }
 
 
-        IWeChatMsgItem IWeChatMsgItemList.Add(string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des, string sender)
+        IWeChatMsgItem IWeChatMsgItemList.Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des, string sender)
         {
-            return Add(chatid, tableid, localid, servierid, modifytime, msg, status, type, des, sender);
+            return Add(chatid, tableid, localid, serverid, modifytime, msg, status, type, des, sender);
         }
 
         public SyncState SyncState

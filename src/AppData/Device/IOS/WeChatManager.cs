@@ -596,18 +596,18 @@ namespace ZALRELIN.AppData.Device.IOS
 			return null;
 		}
 
-		IWeChatMsgItem IWeChatMsgItemList.Find(long servierid)
+		IWeChatMsgItem IWeChatMsgItemList.Find(long serverid)
 		{
-			return Find(servierid);
+			return Find(serverid);
 		}
 
-		public WeChatMsgItem Find(long servierid)
+		public WeChatMsgItem Find(long serverid)
 		{
 			// This is a linear scan that returns the first message with this server id, or null
 			// when none matches.
 			foreach (WeChatMsgItem item in this)
 			{
-				if (item.ServerId == servierid)
+				if (item.ServerId == serverid)
 				{
 					return item;
 				}
@@ -648,12 +648,12 @@ namespace ZALRELIN.AppData.Device.IOS
 
 		private int autoId = 0;
 
-		public WeChatMsgItem Add(string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des , string sender)
+		public WeChatMsgItem Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des , string sender)
 		{
 			// The local id comes from the owning thread's counter rather than the localid
 			// argument. For example, a thread whose maximum is 5 gives the new message 6. This
 			// needs an owning thread.
-			WeChatMsgItem item = new WeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), servierid, modifytime, msg, status, type, des , sender);
+			WeChatMsgItem item = new WeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), serverid, modifytime, msg, status, type, des , sender);
 			// The counter is per list, so autoids are unique only within one thread's message
 			// list.
 			item.autoid = autoId = ++autoId;//for stable sorting
@@ -662,9 +662,9 @@ namespace ZALRELIN.AppData.Device.IOS
 			return item;
 		}
 
-		IWeChatMsgItem IWeChatMsgItemList.Add(string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des , string sender)
+		IWeChatMsgItem IWeChatMsgItemList.Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des , string sender)
 		{
-			return Add(chatid, tableid, localid, servierid, modifytime, msg, status, type, des , sender);
+			return Add(chatid, tableid, localid, serverid, modifytime, msg, status, type, des , sender);
 		}
 
 		public WeChatThread Owner
@@ -711,13 +711,13 @@ namespace ZALRELIN.AppData.Device.IOS
 			attachments = new WeChatAttachmentList(this);
 		}
 
-		internal WeChatMsgItem(WeChatThread thread, string chatid, int tableid, int localid, long servierid, DateTime modifytime, string msg, int status, int type, int des , string sender)
+		internal WeChatMsgItem(WeChatThread thread, string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des , string sender)
 			: this(thread)
 		{
 			ChatId = chatid;
 			TableId = tableid;
 			LocalId = localid;
-			ServerId = servierid;
+			ServerId = serverid;
 			MsgTime = modifytime;
 			Msg = msg;
 			Status = status;
