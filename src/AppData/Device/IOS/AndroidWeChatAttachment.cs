@@ -350,12 +350,12 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         public IWeChatAttachment Find(object thumbname)
         {
-            foreach (IWeChatAttachment itor in this)
+            foreach (IWeChatAttachment attachment in this)
             {
                 // A null thumbnail path gives a null file name, which matches nothing.
-                if (string.Equals(Common.UnixPath.GetFileName(itor.Thumbpath), (string)thumbname, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(Common.UnixPath.GetFileName(attachment.Thumbpath), (string)thumbname, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return itor;
+                    return attachment;
                 }
             }
 

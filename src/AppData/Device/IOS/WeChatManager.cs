@@ -187,11 +187,11 @@ namespace ZALRELIN.AppData.Device.IOS
 			set { wechatid = value; }
 		}
 
-		private string wechatnumber;
+		private string phonenumber;
 		public string PhoneNumber
 		{
-			get { return wechatnumber; }
-			set { wechatnumber = value; }
+			get { return phonenumber; }
+			set { phonenumber = value; }
 		}
 
 		private string wechatname;
@@ -212,10 +212,10 @@ namespace ZALRELIN.AppData.Device.IOS
 		{
 		}
 
-		public WeChatAccount(string id, string number, string name)
+		public WeChatAccount(string id, string phonenumber, string name)
 		{
 			this.wechatid = id;
-			this.wechatnumber = number;
+			this.phonenumber = phonenumber;
 			this.wechatname = name;
 		}
 	}
