@@ -361,7 +361,7 @@ namespace ZALRELIN.AppData.Device.IOS
 			WeChatThread thread = new WeChatThread(owner);
 			// The counter only grows, so every thread added to this list gets a distinct,
 			// increasing autoid. The first Add gives 1, the next 2, and so on.
-			thread.autoid = autoid = ++autoid;//for stable sorting
+			thread.autoid = ++autoid;//for stable sorting
 			thread.ChatId = chatid;
 			thread.StrRes = strres;
 			thread.ByteRes = byres;
@@ -571,7 +571,6 @@ namespace ZALRELIN.AppData.Device.IOS
 			owner = thread;
 			wechatManager = thread.Owner;
 			isLoadAll = false;
-			owner = thread;
 		}
 
 		internal WeChatMsgItemList(WeChatManager wechatManager)
@@ -656,7 +655,7 @@ namespace ZALRELIN.AppData.Device.IOS
 			WeChatMsgItem item = new WeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), serverid, modifytime, msg, status, type, des , sender);
 			// The counter is per list, so autoids are unique only within one thread's message
 			// list.
-			item.autoid = autoId = ++autoId;//for stable sorting
+			item.autoid = ++autoId;//for stable sorting
 			Add(item);
 
 			return item;
