@@ -327,7 +327,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
         public IAsyncTask Save(SyncCompletedHandler callback, object userState)
         {
-            return Save(callback, (SyncItemCompletedHandler)null, userState);
+            return Save(callback, null, userState);
         }
 
         public IAsyncTask Save(SyncCompletedHandler completed, SyncItemCompletedHandler itemCallback, object userState)

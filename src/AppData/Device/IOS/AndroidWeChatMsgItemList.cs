@@ -26,8 +26,6 @@ namespace ZALRELIN.AppData.Device.IOS
             owner = thread;
             wechatManager = thread.Owner;
             isLoadAll = false;
-            // Kept together with the manager taken from the thread, so both stay in sync.
-            owner = thread;
         }
 
         internal AndroidWeChatMsgItemList(AndroidWeChatManager wechatManager)
@@ -103,7 +101,6 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         public AndroidWeChatMsgItem Add(string chatid, int tableid, int localid, long serverid, DateTime modifytime, string msg, int status, int type, int des, string sender)
         {
-            // Message text and type are not passed on to the new item.
             AndroidWeChatMsgItem item = new AndroidWeChatMsgItem(owner, chatid, tableid, owner.IncLocalId(), serverid, modifytime, msg, status, type, des, sender);
             // Pre-increment; the first message gets autoid 1.
             item.autoid = ++autoId;
