@@ -10,17 +10,17 @@ namespace ZALRELIN.AppData.Device.IOS
     /// </summary>
     internal class AndroidWeChatContactItem : DataItem<BaseWeChatContactRecord>, IWeChatContactItem
     {
-        private AndroidWeChatManager AndroidWeChatManager;
+        private AndroidWeChatManager wechatManager;
 
         internal AndroidWeChatContactItem(AndroidWeChatManager manager)
         {
-            this.AndroidWeChatManager = manager;
+            this.wechatManager = manager;
         }
 
         internal AndroidWeChatContactItem(AndroidWeChatManager manager, BaseWeChatContactRecord record)
             : base(record)
         {
-            this.AndroidWeChatManager = manager;
+            this.wechatManager = manager;
         }
 
         /// <summary>

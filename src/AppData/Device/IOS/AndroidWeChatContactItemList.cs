@@ -10,7 +10,7 @@ namespace ZALRELIN.AppData.Device.IOS
     /// </summary>
     internal class AndroidWeChatContactItemList : DataItemList<AndroidWeChatContactItem, IWeChatContactItem>, IWeChatContactItemList
     {
-        private AndroidWeChatManager AndroidWeChatManager;
+        private AndroidWeChatManager wechatManager;
         private SyncState syncState;
         int autoId;
         bool isLoadAll;
@@ -20,7 +20,7 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         internal AndroidWeChatContactItemList(AndroidWeChatManager manager)
         {
-            this.AndroidWeChatManager = manager;
+            this.wechatManager = manager;
             isLoadAll = true;
         }
 
@@ -85,7 +85,7 @@ namespace ZALRELIN.AppData.Device.IOS
         /// </summary>
         public AndroidWeChatContactItem Add(string wechatid, string userName, int type, int flag, string encodename, byte[] contactlocal, byte[] contactother, byte[] contactremark, byte[] headimage, byte[] profile, byte[] social, byte[] chatroom, byte[] brand)
         {
-            AndroidWeChatContactItem item = new AndroidWeChatContactItem(this.AndroidWeChatManager, wechatid, userName, type, flag, encodename, contactlocal, contactother, contactremark, headimage, profile, social, chatroom, brand);
+            AndroidWeChatContactItem item = new AndroidWeChatContactItem(this.wechatManager, wechatid, userName, type, flag, encodename, contactlocal, contactother, contactremark, headimage, profile, social, chatroom, brand);
             Add(item);
             return item;
         }
@@ -103,7 +103,7 @@ namespace ZALRELIN.AppData.Device.IOS
 
         public AndroidWeChatManager Owner
         {
-            get { return this.AndroidWeChatManager; }
+            get { return this.wechatManager; }
         }
 
         public bool LoadAllMsg
