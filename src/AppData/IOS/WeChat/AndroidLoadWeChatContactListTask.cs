@@ -65,7 +65,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
 
             try
             {
-                using (IWeChatContacts weChatContact = WeChatUtils.GetAndroidWeChatContatctDB(dbPath))
+                using (IWeChatContacts weChatContact = WeChatUtils.GetAndroidWeChatContactDB(dbPath))
                 {
                     if (weChatContact.Exists)
                     {

@@ -33,18 +33,18 @@ namespace ZALRELIN.AppData.IOS.WeChat
         }
         #endregion
 
-        #region Methdos
+        #region Methods
         protected override bool OnWork(object workuserstate)
         {
             if (!this.IsCancelled)
             {
-                LoadDeltedChat();
+                LoadDeletedChat();
             }
-           // Always reports success; failures are logged inside LoadDeltedChat.
+           // Always reports success; failures are logged inside LoadDeletedChat.
            return true;
         }
 
-        private void LoadDeltedChat()
+        private void LoadDeletedChat()
         {
             if (string.IsNullOrEmpty(this.deletedmsgpath) || !System.IO.File.Exists(this.deletedmsgpath))
             {

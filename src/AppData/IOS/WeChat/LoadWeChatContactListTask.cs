@@ -75,7 +75,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             try
             {
 
-                using (IWeChatContacts iWeChatContact = WeChatUtils.GetWeChatContatctDB(wechatcontactDBPath, true))
+                using (IWeChatContacts iWeChatContact = WeChatUtils.GetWeChatContactDB(wechatcontactDBPath, true))
                 {
                     if (iWeChatContact.Exists)
                     {

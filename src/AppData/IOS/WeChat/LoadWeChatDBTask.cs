@@ -170,7 +170,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             catch (Exception){}
         }
 
-        #region property implment
+        #region property implement
 
         public string WeChatFtsMessagePath { get { return this.wechatftsmsgpath; } }
         public string WeChatThreadDBPath { get { return this.wechatthreaddbPath; } }

@@ -39,12 +39,12 @@ namespace ZALRELIN.AppData.IOS.WeChat
             if (ExecuteTask(loadDBTask)&&(!IsCancelled))
             {
                 deletedmsgpath = ScanDeletedData.CreateWeChatMsgDeletedDB(loadDBTask.WeChatFtsMessagePath);
-                LoadDeltedChat();
+                LoadDeletedChat();
             }
             return true;
         }
 
-        private void LoadDeltedChat()
+        private void LoadDeletedChat()
         {
             if (string.IsNullOrEmpty(deletedmsgpath) || !File.Exists(deletedmsgpath))
             {
@@ -67,10 +67,10 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     if (iWechatDeletedDB.Exists)
                     {
                         int total = iWechatDeletedDB.GetWeChatMsgTotalCount();
-                        StatItem deltedStatItem = this.owner.StatItem;
+                        StatItem deletedStatItem = this.owner.StatItem;
                         // The total from the deleted database is added to the stat count.
-                        deltedStatItem.Count += total;
-                        deltedStatItem.IsDirtied = false;
+                        deletedStatItem.Count += total;
+                        deletedStatItem.IsDirtied = false;
 
                         IList<BaseWeChatChatRecord> records = iWechatDeletedDB.GetItems();
                         foreach (BaseWeChatChatRecord record in records)

@@ -19,15 +19,15 @@ namespace ZALRELIN.AppData.IOS.WeChat
     {
         private WeChatThreadList owner;
         private bool forceReload;
-        private bool bLoadDelted;
+        private bool bLoadDeleted;
         public LoadWeChatThreadListTask(WeChatThreadList owner, bool forceReload
-            , SyncCompletedHandler completed, object userState, bool bLoadDelted = false)
+            , SyncCompletedHandler completed, object userState, bool bLoadDeleted = false)
             : base(completed, userState)
         {
             this.owner = owner;
             this.forceReload = forceReload;
             this.owner.SyncState = SyncState.Loading;
-            this.bLoadDelted = bLoadDelted;
+            this.bLoadDeleted = bLoadDeleted;
         }
 
         protected override bool OnWork(object workUserState)
@@ -44,12 +44,12 @@ namespace ZALRELIN.AppData.IOS.WeChat
                 bResult = this.LoadWeChat(loadDBTask.WeChatMsgDBPath, loadDBTask.WeChatThreadDBPath, loadDBTask.WeChatContactPath, loadDBTask.AccountHeadImage, this.owner.Owner.AccountDir);
                 // Deleted messages load synchronously after the live threads, so the merge can
                 // find the existing threads.
-                if ((bLoadDelted)&&(!IsCancelled))
+                if ((bLoadDeleted)&&(!IsCancelled))
                 {
-                    LoadWeChatDeleteListTask loadDeltedThreadList
+                    LoadWeChatDeleteListTask loadDeletedThreadList
                         = new LoadWeChatDeleteListTask(this.owner, forceReload, null, null);
-                    loadDeltedThreadList.Start();
-                    loadDeltedThreadList.WaitDone();
+                    loadDeletedThreadList.Start();
+                    loadDeletedThreadList.WaitDone();
                 }
             }
             

@@ -20,12 +20,12 @@ namespace ZALRELIN.AppData.IOS.WeChat
             return new WeChatDeletedDB(dbpath);
         }
 
-        public static IWeChatContacts GetWeChatContatctDB(string dbpath)
+        public static IWeChatContacts GetWeChatContactDB(string dbpath)
         {
-            return GetWeChatContatctDB(dbpath, true);
+            return GetWeChatContactDB(dbpath, true);
         }
 
-        public static IWeChatContacts GetWeChatContatctDB(string dbpath, bool needCheckCreateDB)
+        public static IWeChatContacts GetWeChatContactDB(string dbpath, bool needCheckCreateDB)
         {
             return new WeChatContacts(dbpath, needCheckCreateDB);
         }
@@ -45,7 +45,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
             return new AndroidWeChatMessage(dbPath);
         }
 
-        public static IWeChatContacts GetAndroidWeChatContatctDB(string dbpath)
+        public static IWeChatContacts GetAndroidWeChatContactDB(string dbpath)
         {
             return new AndroidWeChatContacts(dbpath);
         }
