@@ -174,8 +174,6 @@ namespace ZALRELIN.AppData.IOS
                         string srcdbfile = Path.Combine(inputdir, dbname);
                         File.Copy(srcdbpath, srcdbfile, true);
 
-                        string scanlog = Path.Combine(IOSConfig.LocalTempPath, "ScanWeChatDeleted.log");
-
                         //设置日志写入路径
                         WSDBRecoveryInitLog(IOSConfig.LocalTempPath);
 

@@ -190,7 +190,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
 
         private string GetContactAlias(string username, bool ismsg)
         {
-            if ((this.owner.Owner).Contacts != null && !string.IsNullOrEmpty(username))
+            if (this.owner.Owner.Contacts != null && !string.IsNullOrEmpty(username))
             {
                 //公共帐号和群组id也会出现在发送列表里，但是我们无法过去它们的名称
                 if (ismsg && username.EndsWith("@chatroom"))

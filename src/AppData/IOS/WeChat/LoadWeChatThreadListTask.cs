@@ -80,14 +80,12 @@ namespace ZALRELIN.AppData.IOS.WeChat
 
                     IList<DeviceBase.BaseWeChatChatRecord> records = iwechat.GetItems();
 
-                    int msgCount = 0;
                     foreach (DeviceBase.BaseWeChatChatRecord record in records)
                     {
                         if (IsCancelled) { break; }
 
                         WeChatThread thread = new WeChatThread(owner.Owner, record);
                         List<DeviceBase.BaseWeChatMsgRecord> msglist = record.msglist;
-                        int threadMsgCnt = msglist.Count;
                         foreach (DeviceBase.BaseWeChatMsgRecord msgRecord in msglist)
                         {
                             if (IsCancelled) { break; }
@@ -127,7 +125,6 @@ namespace ZALRELIN.AppData.IOS.WeChat
                         // The thread's message list is marked Loaded because it has just been
                         // filled.
                         thread.WeChatMsgItems.SyncState = SyncState.Loaded;
-                        msgCount += threadMsgCnt;
                     }
                     result = true;
                 }
@@ -154,7 +151,7 @@ namespace ZALRELIN.AppData.IOS.WeChat
                     break;
                 case WeChatAttachmentType.Audio:
                     t = typeof(ZALRELIN.Data.WeChat.Audio);
-                    break; ;
+                    break;
                 case WeChatAttachmentType.Video:
                     t = typeof(ZALRELIN.Data.WeChat.VideoMessage);
                     break;
